@@ -1,0 +1,7 @@
+namespace GalraLio.Karvonite.Advanced
+{
+    /// <summary>
+    /// Represents the method that will handle notification of changes in a collection.
+    /// </summary>
+    public delegate void KarvoniteCollectionChangeNotification();
+}

@@ -1,0 +1,25 @@
+using System.Drawing;
+using System.Globalization;
+
+namespace GalraLio.Karvonite
+{
+  internal sealed class ColorMapper : PredefinedTypeMapper
+  {
+    internal ColorMapper()
+      : base(-4, typeof(Color))
+    {
+    }
+
+    internal override object Parse(string value)
+    {
+      // Parses with the current culture, while Serialize writes with the invariant culture.
+      int argb = int.Parse(value);
+      return Color.FromArgb(argb);
+    }
+
+    internal override string Serialize(object obj)
+    {
+      return ((Color)obj).ToArgb().ToString(CultureInfo.InvariantCulture);
+    }
+  }
+}

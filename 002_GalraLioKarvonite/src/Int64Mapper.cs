@@ -1,0 +1,18 @@
+using System;
+using System.Xml;
+
+namespace GalraLio.Karvonite {
+	internal sealed class Int64Mapper : PredefinedTypeMapper {
+		internal Int64Mapper() : base(-11, typeof(Int64)) {
+		}
+
+		internal override object Parse(string value) {
+			// Parses with the current culture, while Serialize writes XML invariant form.
+			return Int64.Parse(value);
+		}
+
+		internal override string Serialize(object obj) {
+			return XmlConvert.ToString((Int64)obj);
+		}
+	}
+}

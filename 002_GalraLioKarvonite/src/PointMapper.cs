@@ -1,0 +1,36 @@
+namespace GalraLio.Karvonite
+{
+    using System.Drawing;
+    using System.Globalization;
+
+    internal sealed class PointMapper : PredefinedTypeMapper
+    {
+        internal PointMapper()
+            : base((int) PredefinedType.Point, typeof(Point))
+        {
+        }
+
+        /// <summary>
+        /// Expects "x,y"; more than two fragments are ignored, fewer throw. int.Parse uses the
+        /// current culture, while Serialize writes with the invariant culture.
+        /// </summary>
+        internal override object Parse(string value)
+        {
+            string[] fragments = value.Split(',');
+            int x = int.Parse(fragments[0]);
+            int y = int.Parse(fragments[1]);
+            return new Point(x, y);
+        }
+
+        internal override string Serialize(object obj)
+        {
+            Point value = (Point) obj;
+            // Example: Point(3, -4) is written as "3,-4".
+            return string.Format(
+                CultureInfo.InvariantCulture,
+                "{0},{1}",
+                value.X,
+                value.Y);
+        }
+    }
+}
