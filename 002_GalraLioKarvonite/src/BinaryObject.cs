@@ -150,10 +150,13 @@ namespace GalraLio.Karvonite
     {
       foreach (string value in values)
       {
-        object obj = property.PredefinedTypeMapper.Parse(value);
-        if (obj != null && property.CollectionItemType.IsAssignableFrom(obj.GetType()))
+        try
         {
-          list.Add(obj);
+          list.Add(Enum.Parse(property.CollectionItemType, value, true));
+        }
+        catch
+        {
+          // Invalid value
         }
       }
     }

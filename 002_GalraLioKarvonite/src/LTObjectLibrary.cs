@@ -228,9 +228,11 @@ namespace GalraLio.Karvonite
                 int slotIndex = 0;
                 foreach (ObjectSlot slot in session.ChangedSlots)
                 {
-                    if (session.ProgressManager != null)
+                    if (session.ProgressManager != null && session.ProgressManager.Update(slotIndex) == ProgressResult.Cancel)
                     {
-                        session.ProgressManager.Update(slotIndex);
+                        session.Cancelled = true;
+                        this.CancelTransaction();
+                        return;
                     }
                     // Deleted slots get no chunk; they drop out when the index is rewritten from
                     // the object space in EndTransaction.

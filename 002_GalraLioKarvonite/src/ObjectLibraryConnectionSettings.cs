@@ -17,9 +17,9 @@ namespace GalraLio.Karvonite {
 			if (fileName == null) {
 				throw new ArgumentNullException("fileName");
 			}
-			// The range check assumes ReadOnly and ReadWrite are the lowest and highest enum
+			// The range check assumes ReadWrite and ExclusiveRead are the lowest and highest enum
 			// values.
-			if (accessMode < ObjectLibraryAccessMode.ReadOnly || accessMode > ObjectLibraryAccessMode.ReadWrite) {
+			if (accessMode < ObjectLibraryAccessMode.ReadWrite || accessMode > ObjectLibraryAccessMode.ExclusiveRead) {
 				throw new ArgumentOutOfRangeException("accessMode");
 			}
 			if (timeout < 0) {

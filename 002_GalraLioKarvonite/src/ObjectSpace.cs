@@ -94,9 +94,8 @@ namespace GalraLio.Karvonite
                     deletedSlots.Add(slot);
             foreach (ObjectSlot slot in deletedSlots)
             {
-                // A deleted slot leaves both dictionaries, so neither FindObject nor
-                // GetObjectState can find it after the save.
-                trackedSlots.Remove(slot.Instance);
+                // A deleted slot leaves both dictionaries (slot.AcceptChanges already ended its
+                // tracking), so neither FindObject nor GetObjectState can find it after the save.
                 slots.Remove(slot.Id);
                 slot.Release();
             }
@@ -135,9 +134,8 @@ namespace GalraLio.Karvonite
                     if (objectAdded != null)
                         objectAdded(this, new ObjectEventArgs(item.Instance));
                 }
-                // Entries are added here on every call, not only during EnsureChanges. They are
-                // removed only when EnsureChanges finishes.
-                if (ensuredObjects.ContainsKey(item.Instance) == false)
+                // Entries are added only during EnsureChanges, which removes them when it finishes.
+                if (ensuringChanges && ensuredObjects.ContainsKey(item.Instance) == false)
                     ensuredObjects.Add(item.Instance, slot);
             }
             return result;
@@ -174,9 +172,9 @@ namespace GalraLio.Karvonite
             CheckActive();
             if (type == null)
                 throw new ArgumentNullException("type");
-            // The range test relies on Disabled and Enabled being the lowest and highest defined
+            // The range test relies on Enabled and Disabled being the lowest and highest defined
             // values.
-            if (polymorphism < Polymorphism.Disabled || polymorphism > Polymorphism.Enabled)
+            if (polymorphism < Polymorphism.Enabled || polymorphism > Polymorphism.Disabled)
                 throw new ArgumentOutOfRangeException("polymorphism");
             foreach (ObjectSlot slot in slots.Values)
             {
@@ -673,8 +671,8 @@ namespace GalraLio.Karvonite
                 foreach (ObjectSlot slot in Slots)
                 {
                     cycle++;
-                    if (manager != null)
-                        manager.Update(cycle);
+                    if (manager != null && manager.Update(cycle) == ProgressResult.Cancel)
+                        break;
                     // The value is discarded. Reading Instance is the only work done for each
                     // slot.
                     object obj = slot.Instance;
@@ -843,9 +841,11 @@ namespace GalraLio.Karvonite
                 List<ObjectSlot> changedSlots = new List<ObjectSlot>(GetChangedSlots());
                 SaveSession session = new SaveSession(changedSlots, progress);
                 objectLibrary.Update(session);
-                // This runs only after Update returns. If Update throws, every slot keeps its
-                // changed state and a later SaveChanges writes it again.
-                AcceptChanges(session);
+                // This runs only after Update returns. If Update throws or the save was
+                // cancelled, every slot keeps its changed state and a later SaveChanges writes it
+                // again.
+                if (!session.Cancelled)
+                    AcceptChanges(session);
             }
             finally
             {

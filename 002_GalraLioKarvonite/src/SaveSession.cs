@@ -11,6 +11,7 @@ namespace GalraLio.Karvonite
   /// </summary>
   internal sealed class SaveSession
   {
+    bool cancelled;
     ProgressManager progressManager;
     ObjectSlot[] changedSlots;
 
@@ -22,6 +23,15 @@ namespace GalraLio.Karvonite
       {
         progressManager = new ProgressManager(progress, changedSlots.Count);
       }
+    }
+
+    /// <summary>
+    /// Set when the progress sink cancelled the save; nothing was written then.
+    /// </summary>
+    internal bool Cancelled
+    {
+      get { return cancelled; }
+      set { cancelled = value; }
     }
 
     internal int ChangedSlotCount

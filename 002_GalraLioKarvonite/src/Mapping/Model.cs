@@ -27,6 +27,7 @@ namespace GalraLio.Karvonite.Mapping
     void PopulateClasses(XmlNode assemblyNode, XmlNode namespaceNode)
     {
       List<ClassElement> list = new List<ClassElement>();
+      if (this.classes != null) list.AddRange(this.classes);
       foreach (XmlNode node in namespaceNode["Classes"])
       {
         ClassElement c = new ClassElement(this, node);
