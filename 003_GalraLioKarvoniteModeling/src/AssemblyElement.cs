@@ -206,6 +206,9 @@ namespace GalraLio.Karvonite.Modeling
             try {
                 AppDomainSetup setup = new AppDomainSetup();
                 setup.ApplicationName = Path;
+                // The new domain loads AssemblyMapper and its references from this application's
+                // folder; some runtimes do not inherit it.
+                setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
                 // The domain is named after the path. It is always unloaded in finally, even when
                 // loading fails.
                 domain = AppDomain.CreateDomain(Path, null, setup);

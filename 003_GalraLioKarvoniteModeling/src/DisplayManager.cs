@@ -19,11 +19,11 @@ namespace GalraLio.Karvonite.Modeling
         }
 
         /// <summary>
-        /// Any language other than C gets the Visual Basic form, so " As " is the fallback.
+        /// Any language other than CSharp gets the Visual Basic form, so " As " is the fallback.
         /// </summary>
         string GetMemberTypeSeparator()
         {
-            if (model.Language == Language.C) {
+            if (model.Language == Language.CSharp) {
                 return " : ";
             } else {
                 return " As ";
@@ -32,7 +32,7 @@ namespace GalraLio.Karvonite.Modeling
 
         string GetTypeArgumentClosedToken()
         {
-            if (model.Language == Language.C) {
+            if (model.Language == Language.CSharp) {
                 return ">";
             } else {
                 return ")";
@@ -41,7 +41,7 @@ namespace GalraLio.Karvonite.Modeling
 
         string GetTypeArgumentOpenToken()
         {
-            if (model.Language == Language.C) {
+            if (model.Language == Language.CSharp) {
                 return "<";
             } else {
                 return "(Of ";
@@ -49,7 +49,7 @@ namespace GalraLio.Karvonite.Modeling
         }
 
         /// <summary>
-        /// Any format other than NameOnly appends the type, e.g. "Count : Int32" in C or "Count As
+        /// Any format other than NameOnly appends the type, e.g. "Count : Int32" in CSharp or "Count As
         /// Int32" in Visual Basic.
         /// </summary>
         internal string GetDisplayName(MemberDisplayFormat displayFormat, IMappedProperty property)
@@ -67,7 +67,7 @@ namespace GalraLio.Karvonite.Modeling
         /// </summary>
         internal string GetInheritanceModifier(InheritanceModifier inheritanceModifier)
         {
-            if (model.Language == Language.C) {
+            if (model.Language == Language.CSharp) {
                 if (inheritanceModifier == InheritanceModifier.Static) {
                     return "Static";
                 } else if (inheritanceModifier == InheritanceModifier.Sealed) {
@@ -85,7 +85,7 @@ namespace GalraLio.Karvonite.Modeling
                 }
             }
 
-            // Reached for None, for an unlisted modifier, or when the language is neither C nor
+            // Reached for None, for an unlisted modifier, or when the language is neither CSharp nor
             // VisualBasic.
             return "None";
         }

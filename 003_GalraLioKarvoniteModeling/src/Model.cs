@@ -672,6 +672,7 @@ namespace GalraLio.Karvonite.Modeling {
 				writer.Flush();
 			}
 			this.fileName = fileName;
+			this.modified = false;
 			EventHandler saved = this.Saved;
 			if (saved != null) {
 				saved(this, EventArgs.Empty);

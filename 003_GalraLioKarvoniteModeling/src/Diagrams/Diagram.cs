@@ -361,9 +361,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		}
 
 		/// <summary>
-		/// Existing shapes and selection are dropped first. For relationships the shape is looked
-		/// up instead of created, because link shapes are made by UpdateLinks once their node
-		/// shapes exist; a link with no shape yet skips its saved data.
+		/// Existing shapes and selection are dropped first. Nodes are written before links, so a
+		/// link's node shapes exist when its entry is read; the link shape is created here, as
+		/// UpdateLinks does nothing while the reading constructor holds its batch open.
 		/// </summary>
 		private void ReadShapes(XmlNode node)
 		{
@@ -381,6 +381,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 				if (element is IRelationship)
 				{
 					shape = FindShape(element);
+					if (shape == null && CanCreateLink((IRelationship)element))
+					{
+						shape = CreateShape(element);
+					}
 				}
 				else
 				{
@@ -389,12 +393,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 				if (shape != null)
 				{
 					shape.Read(Model, shapeNode);
-					// Only node shapes are added here; link shapes read above are already in the
-					// list.
-					if (shape is NodeShape)
-					{
-						Add(shape);
-					}
+					// Add skips a shape that is already in the list.
+					Add(shape);
 				}
 			}
 		}
@@ -650,6 +650,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			this.graphics = graphics;
 			this.scale = scale;
 			this.outputStyle = outputStyle;
+			// Mono's GDI+ scales a container's clip with the scale set below, so at a scale under
+			// 1 the drawing was cut short; without a clip only the target's own bounds apply.
+			graphics.ResetClip();
 			// The container and saved matrix are restored in EndDraw; every BeginDraw must be
 			// matched by EndDraw, or the caller's Graphics keeps the page unit and scale set here.
 			graphicsContainer = graphics.BeginContainer();
@@ -1278,6 +1281,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		/// </summary>
 		public Bitmap GetImage(float scale)
 		{
+			// The size is brought up to date first, as a diagram never shown has not measured it.
+			UpdateSize();
 			Rectangle bounds = new Rectangle(0, 0, Convert.ToInt32((Width + GridSize) * scale), Convert.ToInt32((Height + GridSize) * scale));
 			var bitmap = new Bitmap(bounds.Width, bounds.Height);
 			using (Graphics graphics = Graphics.FromImage(bitmap))

@@ -2,10 +2,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using GalraLio.Karvonite.Modeling.Diagrams.Routing;
-using GalraLio.Karvonite.Modeling.Diagrams.Layout;
-using GalraLio.Karvonite.Modeling.DSLDefinition;
-
 namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 {
 	[DefaultSize(168, 72)]

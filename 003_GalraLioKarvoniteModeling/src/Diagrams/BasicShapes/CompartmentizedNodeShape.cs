@@ -238,7 +238,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes {
 			// A selected element gets the highlight only when it has no shape of its own on the
 			// diagram, and only in the default output style. The highlighted element always gets
 			// the selected text brush, but no background fill.
-			if ((Diagram.OutputStyle == OutputStyle.Default && (Diagram.IsSelected(element) && Diagram.GetSelectedShape(element) == null) || Diagram.HighlightedElement == element)) {
+			if ((Diagram.OutputStyle == DrawMode.Surface && (Diagram.IsSelected(element) && Diagram.GetSelectedShape(element) == null) || Diagram.HighlightedElement == element)) {
 				brushText = CompartmentItem.SelectedBrush;
 				if (Diagram.HighlightedElement != element) {
 					graphics.FillRectangle(StartSet.Brush, bounds);

@@ -243,7 +243,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 			resizeHandles = GetResizeHandles();
 			// Focus and handles are only drawn for interactive WinForms output, so exported images
 			// leave them out.
-			if (IsSelected && Diagram.OutputStyle == DiagramOutputStyle.WinForms)
+			if (IsSelected && Diagram.OutputStyle == DrawMode.Surface)
 			{
 				DrawFocus(graphics);
 				DrawResizeHandles(graphics);

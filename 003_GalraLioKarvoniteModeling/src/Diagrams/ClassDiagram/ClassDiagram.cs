@@ -24,9 +24,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram
 		}
 
 		/// <summary>
-		/// Places every non-class node shape in columns to the right of the inheritance trees,
-		/// starting at left; comment shapes and plain class shapes are skipped because the trees
-		/// already placed them.
+		/// Places every non-class node shape, such as a comment, in columns to the right of the
+		/// inheritance trees, starting at left; class shapes are skipped because the trees already
+		/// placed them.
 		/// </summary>
 		private void LayoutNonClassShapes(Int32 left, Int32 top, Int32 maxHeight, Int32 horzSpace, Int32 vertSpace)
 		{
@@ -49,9 +49,6 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram
 			for(Int32 i = 0; i < shapes.Length; i++)
 			{
 				Shape shape = shapes[i];
-
-				if(shape is CommentNodeShape)
-					continue;
 
 				if(shape.Element.GetType() == typeof(ClassElement))
 					continue;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using GalraLio.Karvonite.Modeling.Diagrams.BasicShapes;
 
 namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram
 {
