@@ -565,6 +565,11 @@ namespace ModelDesigner
             {
                 editCommands.Delete();
             }
+            else if (e.Command.Name == "Edit.FindElement")
+            {
+                dwFindElementResults.Open();
+                findElement1.FocusSearchText();
+            }
             else if (e.Command.Name == "Edit.Redo")
             {
                 // Undo and Redo can replay many changes, so they run under the wait cursor.
@@ -847,6 +852,11 @@ namespace ModelDesigner
             else if (e.Command.Name == "Diagram.OptimizeSize")
             {
                 DoDiagramOptimizeSizeCommand(diagram);
+            }
+            else if (e.Command.Name == "Diagram.Rename")
+            {
+                // As the diagram's context menu does: a null element edits the selection in place.
+                (IDE.DocumentManager.ActiveDocument as DiagramDocument).BeginEdit(null);
             }
             else if (e.Command.Name == "Diagram.RerouteLink")
             {

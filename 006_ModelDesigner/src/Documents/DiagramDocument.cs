@@ -81,11 +81,9 @@ namespace ModelDesigner.Documents
 		{
 			// setup default page settings
 			pageSettings = new PageSettings();
-			// Margins are in hundredths of an inch, so 25 is a quarter inch on each side.
-			pageSettings.Margins.Left = 25;
-			pageSettings.Margins.Top = 25;
-			pageSettings.Margins.Right = 25;
-			pageSettings.Margins.Bottom = 25;
+			// Margins are in hundredths of an inch, so 25 is a quarter inch on each side. They are
+			// set, not read: under Mono reading Margins throws when no printer is installed.
+			pageSettings.Margins = new Margins(25, 25, 25, 25);
 		}
 
 		/// <summary>

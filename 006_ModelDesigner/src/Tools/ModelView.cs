@@ -662,8 +662,9 @@ namespace ModelDesigner.Tools
         void tvModelView_AfterSelect(object sender, TreeViewEventArgs e)
         {
             // dragElement is non-null during a drag, so the selection changes made by DragOver do
-            // not update the properties window or the commands.
-            if (!populating && (dragElement == null))
+            // not update the properties window or the commands. A click selects ByMouse, which
+            // under Mono comes after MouseDown has set dragElement.
+            if (!populating && ((dragElement == null) || (e.Action != TreeViewAction.Unknown)))
                 OnSelect();
         }
 
@@ -855,8 +856,9 @@ namespace ModelDesigner.Tools
             try
             {
                 // If the name is rejected with InvalidNameException, an error is shown and the
-                // element keeps its old name.
-                SelectedElement.Name = e.Label;
+                // element keeps its old name. A cancelled or unchanged edit has a null Label.
+                if (e.Label != null)
+                    SelectedElement.Name = e.Label;
                 e.Node.Text = SelectedElement.DisplayName;
                 OnSelect();
             }
