@@ -932,7 +932,7 @@ namespace ModelDesigner
 
         private void DoDiagramLayoutOptimizeSizesCommand(Diagram diagram)
         {
-            IDE.Model.UndoEngine.BeginUndoScope("Optmize Sizes");
+            IDE.Model.UndoEngine.BeginUndoScope("Optimize Sizes");
             try
             {
                 diagram.OptimizeSizes();

@@ -1166,7 +1166,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			{
 				description += "s";
 			}
-			foreach (NodeShape shape in SelectedShapes)
+			foreach (NodeShape shape in SelectedNodeShapes)
 			{
 				shape.Expand();
 			}

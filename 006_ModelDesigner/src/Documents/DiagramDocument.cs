@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using System.Windows.Forms;
 using System.Drawing;
@@ -490,7 +491,7 @@ namespace ModelDesigner.Documents
 			bool collapse = false;
 			// The undo scope opens only when at least one selected shape is still expanded, so a
 			// no-op collapse leaves no empty undo entry.
-			foreach (NodeShape shape in Diagram.SelectedShapes)
+			foreach (NodeShape shape in Diagram.SelectedShapes.OfType<NodeShape>())
 				if (shape.IsExpanded)
 				{
 					collapse = true;
@@ -506,7 +507,7 @@ namespace ModelDesigner.Documents
 
 			try
 			{
-				foreach (NodeShape shape in Diagram.SelectedShapes)
+				foreach (NodeShape shape in Diagram.SelectedShapes.OfType<NodeShape>())
 					shape.Collapse();
 			}
 			finally
@@ -560,7 +561,7 @@ namespace ModelDesigner.Documents
 			bool expand = false;
 			// The undo scope opens only if some selected shape is collapsed, so a no-op expand
 			// leaves no undo entry.
-			foreach (NodeShape shape in Diagram.SelectedShapes)
+			foreach (NodeShape shape in Diagram.SelectedShapes.OfType<NodeShape>())
 				if (!shape.IsExpanded)
 				{
 					expand = true;
@@ -576,7 +577,7 @@ namespace ModelDesigner.Documents
 
 			try
 			{
-				foreach (NodeShape shape in Diagram.SelectedShapes)
+				foreach (NodeShape shape in Diagram.SelectedShapes.OfType<NodeShape>())
 					shape.Expand();
 			}
 			finally

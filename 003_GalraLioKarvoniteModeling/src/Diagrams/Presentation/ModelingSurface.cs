@@ -4,6 +4,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Resources;
@@ -486,6 +487,17 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
         public GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape GetShapeAt(Point point)
         {
             return this.diagram.GetShapeAt(this.GetAbsolutePoint(point));
+        }
+
+        /// <summary>
+        /// The arrow keys move the selection (Diagram.KeyUp), so they are input keys: otherwise
+        /// Mono treats them as dialog keys and moves the focus off the surface.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            Keys keyCode = keyData & Keys.KeyCode;
+            return keyCode == Keys.Left || keyCode == Keys.Right || keyCode == Keys.Up || keyCode == Keys.Down
+                || base.IsInputKey(keyData);
         }
 
         /// <summary>
@@ -1236,12 +1248,12 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
 
                 if (dragElement == null)
                 {
-                    this.dragDescriptor = new DragDescriptor[diagram.SelectedShapes.Count];
+                    this.dragDescriptor = new DragDescriptor[diagram.SelectedShapes.OfType<NodeShape>().Count()];
                     int index = 0;
                     // The order of descriptors follows SelectedShapes. DraggingStateMouseUp
                     // applies them by index in that same order, so the selection must not change
                     // during a drag.
-                    foreach (NodeShape shape in diagram.SelectedShapes)
+                    foreach (NodeShape shape in diagram.SelectedShapes.OfType<NodeShape>())
                     {
                         dragDescriptor[index] = shape.GetDragDescriptor();
                         index++;
@@ -1399,7 +1411,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                     try
                     {
                         int index = 0;
-                        foreach (NodeShape shape in diagram.SelectedShapes)
+                        foreach (NodeShape shape in diagram.SelectedShapes.OfType<NodeShape>())
                         {
                             shape.SetBounds(dragDescriptor[index].Bounds);
                             index++;
