@@ -184,6 +184,15 @@ namespace GalraLio.Environment {
 			if (!items.Contains(client)) {
 				items.Add(client);
 				client.Click += new EventHandler(ItemClickedHandler);
+				// A client added later, such as a new document's context menu, takes the command's
+				// current state, which the setters push only when it changes.
+				if (!available) {
+					if (client is ToolStripMenuItem || manager.HideButtons)
+						client.Available = false;
+					else
+						client.Enabled = false;
+				}
+				if (!enabled) client.Enabled = false;
 			}
 		}
 

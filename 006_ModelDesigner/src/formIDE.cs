@@ -44,6 +44,9 @@ namespace ModelDesigner
         public formIDE()
         {
             InitializeComponent();
+            // Under Mono an auto-sized tool strip panel is as high as its first row only, so the
+            // content panel hid the toolbars of the second row; unsized, it takes its rows' height.
+            toolStripContainer1.TopToolStripPanel.AutoSize = false;
             // Keeps the Visual Studio designer from building the command table, hooking
             // Application.Idle, or touching IDE state while the form is being edited.
             if (!DesignMode)

@@ -50,6 +50,10 @@ namespace ModelDesigner.Tests.Environment {
 			command.Checked = true;
 			Assert.True(menuItem.Checked);
 			Assert.True(button.Checked);
+
+			ToolStripMenuItem later = new ToolStripMenuItem();
+			command.AddClient(later);
+			Assert.False(later.Enabled);
 		}
 
 		[Fact]

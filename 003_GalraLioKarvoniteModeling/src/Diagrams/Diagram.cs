@@ -1739,8 +1739,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		}
 
 		/// <summary>
-		/// Each key press moves selected nodes one grid cell; keys other than the arrows give an
-		/// offset of (0, 0).
+		/// Each key press moves selected nodes one grid cell, as one undo step; keys other than
+		/// the arrows do nothing.
 		/// </summary>
 		private void MoveSelectedShapes(Keys keyCode)
 		{
@@ -1774,10 +1774,14 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			{
 				vert = 0;
 			}
-			if (SelectedShapes.Count != 1)
+			if (horz == 0 && vert == 0)
 			{
-				string.Format("Move {0} Shapes", new object[] { SelectedShapes.Count });
+				return;
 			}
+			// One undo step, named as a move with the mouse is.
+			Model.UndoEngine.BeginUndoScope(SelectedShapes.Count != 1
+				? string.Format("Move {0} Shapes", SelectedShapes.Count)
+				: string.Format("Move '{0}'", SelectedShape.Element.Name));
 			BeginUpdate();
 			try
 			{
@@ -1789,6 +1793,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			finally
 			{
 				EndUpdate();
+				Model.UndoEngine.EndUndoScope();
 			}
 		}
 

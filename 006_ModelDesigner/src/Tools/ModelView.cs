@@ -152,13 +152,15 @@ namespace ModelDesigner.Tools
                     node.EnsureVisible();
                     if (element is NamespaceElement)
                         IDE.DocumentManager.OpenDocument(((NamespaceElement)element).ClassDiagram);
-                    if (CanRename(element))
-                        tvModelView.StartLabelEdit();
                 }
                 finally
                 {
                     tvModelView.EndUpdate();
                 }
+                // After EndUpdate: under Mono the nodes are laid out only then, and an edit begun
+                // before showed its text box where the node was not.
+                if (CanRename(element))
+                    tvModelView.StartLabelEdit();
             }
         }
 

@@ -986,6 +986,13 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                 return;
             }
 
+            // Each press ends in Reset, which clears the modifier flags; under X11 a held Control or
+            // Alt does not repeat its KeyDown, so a key still held sets its flag again here.
+            if ((ModifierKeys & Keys.Control) == Keys.Control)
+                this.ControlKeyDown = true;
+            if ((ModifierKeys & Keys.Alt) == Keys.Alt)
+                this.AltKeyDown = true;
+
             // A pending in-place edit is committed before the press can change the selection or
             // start a gesture.
             this.EndEdit();
@@ -1679,6 +1686,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             this.tbEdit.Visible = false;
             this.tbEdit.Tag = null;
             this.editDescriptor = null;
+            // Under Mono the hidden text box stays the surface's active control and takes back
+            // the focus given to the surface; taking it out and in again clears that.
+            this.Controls.Remove(this.tbEdit);
+            this.Controls.Add(this.tbEdit);
             this.Focus();
         }
 
