@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace ModelDesigner.Tools
@@ -9,13 +8,6 @@ namespace ModelDesigner.Tools
 	/// </summary>
 	public class TreeViewEx : TreeView
 	{
-		/// <summary>
-		/// Raised when an edit ends with a label, before AfterLabelEdit. A handler can veto the
-		/// edit through Cancel, and then AfterLabelEdit is not raised, or change Label, and then
-		/// AfterLabelEdit gets the changed label.
-		/// </summary>
-		public event EventHandler<ValidateLabelEditEventArgs> ValidateLabelEdit;
-
 		/// <summary>
 		/// Starts editing the selected node's label. Does nothing when no node is selected.
 		/// </summary>
@@ -31,32 +23,7 @@ namespace ModelDesigner.Tools
 		{
 			// Label editing is switched off again, so the next click only selects.
 			LabelEdit = false;
-			if (e.Label != null)
-			{
-				ValidateLabelEditEventArgs validateArgs = new ValidateLabelEditEventArgs(e.Label);
-				OnValidateLabelEdit(validateArgs);
-				if (validateArgs.Cancel)
-				{
-					e.CancelEdit = true;
-					return;
-				}
-				if (validateArgs.Label != e.Label)
-				{
-					// The Label of NodeLabelEditEventArgs is read-only, so the changed label goes out
-					// in new arguments, and their CancelEdit is passed back.
-					NodeLabelEditEventArgs changed = new NodeLabelEditEventArgs(e.Node, validateArgs.Label);
-					base.OnAfterLabelEdit(changed);
-					e.CancelEdit = changed.CancelEdit;
-					return;
-				}
-			}
 			base.OnAfterLabelEdit(e);
-		}
-
-		protected virtual void OnValidateLabelEdit(ValidateLabelEditEventArgs e)
-		{
-			if (ValidateLabelEdit != null)
-				ValidateLabelEdit(this, e);
 		}
 	}
 }
