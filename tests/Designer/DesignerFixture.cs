@@ -97,7 +97,7 @@ namespace ModelDesigner.Tests.Designer
 			{
 				timer.Interval = 50;
 				timer.Tick += delegate {
-					Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+					Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
 					if (box == null)
 						return;
 					timer.Stop();

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -204,18 +205,40 @@ namespace ModelDesigner.Tests.Designer
 			Assert.True(File.Exists(Path.Combine(ide.Dir, other.Name + ".Png")));
 		}
 
+		/// <summary>The bounds of what is drawn on white.</summary>
+		private static Rectangle Drawn(Bitmap bitmap)
+		{
+			Rectangle drawn = Rectangle.Empty;
+			for (int y = 0; y < bitmap.Height; y++)
+				for (int x = 0; x < bitmap.Width; x++)
+					if (bitmap.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+						drawn = drawn.IsEmpty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(drawn, new Rectangle(x, y, 1, 1));
+			return drawn;
+		}
+
 		[Fact]
-		public void D16_PageSetupAndPrintPreview()
+		public void D16_PageSetupAndPrint_DrawTheDiagramAtActualSize()
 		{
 			Open("Vehicle");
 			Assert.True(IDE.Commands["File.PageSetup"].Enabled);
 			DesignerFixture.Modal(() => ide.Run("File.PageSetup"), DialogResult.Cancel);
 			DesignerFixture.Modal(() => ide.Run("File.Print"), form => {
 				Assert.IsType<PrintDiagramForm>(form);
-				PictureBox page = DesignerFixture.Get<PictureBox>(form, "pbPage");
-				PrintPreviewControl preview = DesignerFixture.Get<PrintPreviewControl>(form, "ppcPreview");
-				Assert.True(page.Visible ? page.Image != null : preview.Document != null);
-				form.Close();
+				// The printer's path: the form's print document, rendered to page images.
+				PrintDocument document = DesignerFixture.Get<PrintPreviewControl>(form, "ppcPreview").Document;
+				PreviewPrintController controller = new PreviewPrintController();
+				document.PrintController = controller;
+				document.Print();
+				using (Bitmap image = diagram.GetImage(1f))
+					Assert.Equal(Drawn(image), Drawn((Bitmap)controller.GetPreviewPageInfo().Single().Image));
+				// Print... and OK in the print dialog print the page, here to a file.
+				string file = Path.Combine(ide.Dir, "print.ps");
+				DesignerFixture.Modal(() => DesignerFixture.Get<Button>(form, "btnPrint").PerformClick(), box => {
+					document.PrinterSettings.PrintToFile = true;
+					document.PrinterSettings.PrintFileName = file;
+					box.DialogResult = DialogResult.OK;
+				});
+				Assert.True(File.Exists(file));
 			});
 		}
 

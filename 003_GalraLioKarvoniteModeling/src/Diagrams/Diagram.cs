@@ -1324,35 +1324,37 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		}
 
 		/// <summary>
-		/// When the diagram fits on the page, the scale becomes the diagram-to-page ratio, which is
-		/// below 1. Example: a 400-pixel diagram on a 1000-unit printable width gives 0.4. The
-		/// longer side decides which dimension is used.
+		/// When the diagram fits on the page, it is printed at its actual size (scale 1); a larger
+		/// one is shrunk to the printable width or height. The longer side decides which dimension
+		/// is used.
 		/// </summary>
 		public Bitmap GetPrintImage(PageSettings pageSettings)
 		{
 			float scale;
+			// Mono never fills PrintableArea, even with a valid printer; the page's Bounds it fills.
+			RectangleF page = pageSettings.PrintableArea.IsEmpty ? pageSettings.Bounds : pageSettings.PrintableArea;
 			if (Width > Height)
 			{
-				float printWidth = pageSettings.PrintableArea.Width - pageSettings.Margins.Left - pageSettings.Margins.Right;
+				float printWidth = page.Width - pageSettings.Margins.Left - pageSettings.Margins.Right;
 				if (printWidth < Width)
 				{
 					scale = printWidth / Width;
 				}
 				else
 				{
-					scale = Width / printWidth;
+					scale = 1;
 				}
 			}
 			else
 			{
-				float printHeight = pageSettings.PrintableArea.Height - pageSettings.Margins.Top - pageSettings.Margins.Bottom;
+				float printHeight = page.Height - pageSettings.Margins.Top - pageSettings.Margins.Bottom;
 				if (printHeight < Height)
 				{
 					scale = printHeight / Height;
 				}
 				else
 				{
-					scale = Height / printHeight;
+					scale = 1;
 				}
 			}
 			return GetImage(scale);

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using GalraLio.Karvonite.Modeling.Diagrams;
@@ -7,15 +6,13 @@ using GalraLio.Karvonite.Modeling.Diagrams;
 namespace ModelDesigner.Presentation {
 	/// <summary>
 	/// Previews the active diagram with the given page settings, and prints it on the printer the
-	/// user picks in the print dialog. With no printer installed the page is drawn here instead,
-	/// and Print is disabled.
+	/// user picks in the print dialog.
 	/// </summary>
 	public class PrintDiagramForm : Form {
 		private PrintDocument document;
 		private PageSettings pageSettings;
 		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.PrintPreviewControl ppcPreview;
-		private System.Windows.Forms.PictureBox pbPage;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.Button btnPrint;
 		private System.Windows.Forms.Button btnClose;
@@ -33,28 +30,6 @@ namespace ModelDesigner.Presentation {
 			set { this.pageSettings = value; }
 		}
 
-		#region Private Methods
-
-		/// <summary>
-		/// Draws the page: the diagram on white paper, at actual size or shrunk to fit within the
-		/// margins. Bounds is the one page measure that can be read without a printer; the page
-		/// is taken to have equal margins on opposite sides, as DiagramDocument's settings do.
-		/// </summary>
-		private Bitmap GetPageImage(Diagram diagram) {
-			Rectangle bounds = this.document.DefaultPageSettings.Bounds;
-			Bitmap page = new Bitmap(bounds.Right + bounds.Left, bounds.Bottom + bounds.Top);
-			using (Graphics graphics = Graphics.FromImage(page)) {
-				graphics.Clear(Color.White);
-				using (Bitmap image = diagram.GetImage(1f)) {
-					float scale = Math.Min(1f, Math.Min((float)bounds.Width / image.Width, (float)bounds.Height / image.Height));
-					graphics.DrawImage(image, bounds.Left, bounds.Top, image.Width * scale, image.Height * scale);
-				}
-			}
-			return page;
-		}
-
-		#endregion
-
 		#region Event Handlers
 
 		private void PrintDiagramForm_Load(object sender, EventArgs e) {
@@ -64,21 +39,14 @@ namespace ModelDesigner.Presentation {
 				this.document.DefaultPageSettings = this.pageSettings;
 			}
 			this.Text = "Print - " + diagram.Owner.Name;
-			if (this.document.PrinterSettings.IsValid) {
-				this.ppcPreview.Document = this.document;
-			} else {
-				// Without a printer the document cannot lay out its pages (Mono throws on every
-				// page setting but Bounds), so the preview control would show only an error.
-				this.ppcPreview.Visible = false;
-				this.pbPage.Image = this.GetPageImage(diagram);
-				this.pbPage.Visible = true;
-				this.btnPrint.Enabled = false;
-			}
+			this.ppcPreview.Document = this.document;
 		}
 
 		private void btnPrint_Click(object sender, EventArgs e) {
 			this.printDialog1.Document = this.document;
 			if (this.printDialog1.ShowDialog() == DialogResult.OK) {
+				// Mono's preview control leaves its preview controller on the document.
+				this.document.PrintController = new StandardPrintController();
 				this.document.Print();
 				this.DialogResult = DialogResult.OK;
 				this.Close();
@@ -97,21 +65,16 @@ namespace ModelDesigner.Presentation {
 				if (this.document != null) {
 					this.document.Dispose();
 				}
-				if (this.pbPage.Image != null) {
-					this.pbPage.Image.Dispose();
-				}
 			}
 			base.Dispose(disposing);
 		}
 
 		private void InitializeComponent() {
 			this.ppcPreview = new System.Windows.Forms.PrintPreviewControl();
-			this.pbPage = new System.Windows.Forms.PictureBox();
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.btnPrint = new System.Windows.Forms.Button();
 			this.btnClose = new System.Windows.Forms.Button();
 			this.printDialog1 = new System.Windows.Forms.PrintDialog();
-			((System.ComponentModel.ISupportInitialize)(this.pbPage)).BeginInit();
 			this.panel1.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -122,19 +85,6 @@ namespace ModelDesigner.Presentation {
 			this.ppcPreview.Name = "ppcPreview";
 			this.ppcPreview.Size = new System.Drawing.Size(584, 425);
 			this.ppcPreview.TabIndex = 0;
-			// 
-			// pbPage
-			// 
-			this.pbPage.BackColor = System.Drawing.SystemColors.AppWorkspace;
-			this.pbPage.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.pbPage.Location = new System.Drawing.Point(0, 0);
-			this.pbPage.Name = "pbPage";
-			this.pbPage.Padding = new System.Windows.Forms.Padding(10);
-			this.pbPage.Size = new System.Drawing.Size(584, 425);
-			this.pbPage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
-			this.pbPage.TabIndex = 2;
-			this.pbPage.TabStop = false;
-			this.pbPage.Visible = false;
 			// 
 			// panel1
 			// 
@@ -178,7 +128,6 @@ namespace ModelDesigner.Presentation {
 			this.CancelButton = this.btnClose;
 			this.ClientSize = new System.Drawing.Size(584, 462);
 			this.Controls.Add(this.ppcPreview);
-			this.Controls.Add(this.pbPage);
 			this.Controls.Add(this.panel1);
 			this.MinimizeBox = false;
 			this.Name = "PrintDiagramForm";
@@ -187,7 +136,6 @@ namespace ModelDesigner.Presentation {
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Print";
 			this.Load += new System.EventHandler(this.PrintDiagramForm_Load);
-			((System.ComponentModel.ISupportInitialize)(this.pbPage)).EndInit();
 			this.panel1.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
