@@ -663,10 +663,11 @@ namespace GalraLio.Karvonite
             loading = true;
             try
             {
-                // The total given to the progress manager counts only slots that are not deleted.
+                // The total given to the progress manager counts every slot the loop visits,
+                // deleted ones too.
                 ProgressManager manager = null;
                 if (progress != null)
-                    manager = new ProgressManager(progress, GetObjectCount());
+                    manager = new ProgressManager(progress, slots.Count);
                 int cycle = 0;
                 foreach (ObjectSlot slot in Slots)
                 {

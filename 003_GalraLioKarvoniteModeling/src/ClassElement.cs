@@ -130,16 +130,14 @@ namespace GalraLio.Karvonite.Modeling {
       // Passing a null message is taken to clear that error, so each check resets its own error
       // every time it runs.
       UpdateError(ModelElementError.ClassNotFound, message);
-      // Without a mapped type the generic and constructor checks cannot run; their earlier errors
-      // stay as they were.
-      if(mappedType == null)
-        return;
+      // Without a mapped type the generic and constructor checks find nothing, so their errors
+      // are cleared.
       message = null;
-      if(mappedType.IsGenericType)
+      if(mappedType != null && mappedType.IsGenericType)
         message = "Generics are't supported in this preview.";
       UpdateError(999999, message);
       message = null;
-      if(!mappedType.HasDefaultConstructor) {
+      if(mappedType != null && !mappedType.HasDefaultConstructor) {
         message = string.Format("The class '{0}' must have a default constructor.", mappedType.FullDisplayName);
       }
       UpdateError(ModelElementError.ClassHasNoParameterlessConstructor, message);

@@ -110,6 +110,17 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
+		public void D8_RenameToAnInvalidName_ShowsTheErrorAndTheNodeKeepsTheName()
+		{
+			NamespaceElement ns = ide.NewModel("Vehicle");
+			view.Select(ns.Elements.Find("Vehicle"));
+			Menu("tsmiRename");
+			DesignerFixture.Modal(() => Type("9 bad name"), DialogResult.OK);
+			Assert.Equal("Vehicle", view.SelectedElement.Name);
+			Assert.Equal("Vehicle", tree.SelectedNode.Text);
+		}
+
+		[Fact]
 		public void D8_Delete_AsksFirst()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle");

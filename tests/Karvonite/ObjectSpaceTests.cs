@@ -297,6 +297,18 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
+		public void K8_LoadAfterRemoveAll_ReportsEverySlotItVisits() {
+			ObjectSpace space = Open();
+			AddSample(space);
+			space.SaveChanges();
+			space = Reopen(space);
+			space.RemoveAll(typeof(object));
+			Progress progress = new Progress();
+			space.Load(progress);
+			Assert.Equal(new[] { 20, 40, 60, 80, 100 }, progress.Percents);
+		}
+
+		[Fact]
 		public void K9_AccessModes() {
 			ObjectSpace writer = Open();
 			AddSample(writer);

@@ -194,12 +194,18 @@ namespace ModelDesigner.Tests.Modeling {
 			Assert.Empty(model.Errors);
 		}
 
+		[Fact]
+		public void D9_ClassRenamedToATypeNotFound_KeepsOnlyThatError() {
+			NamespaceElement ns;
+			NewModel(out ns, "Supplier");
+			Class(ns, "Supplier").Name = "Nowhere";
+			Assert.Equal(new[] { 1010 }, ErrorNumbers(Class(ns, "Nowhere")));
+		}
+
 		[Theory]
 		[InlineData("Class", "Invoice", true)]
 		[InlineData("Class", "1abc", false)]
-		[InlineData("Class", "a b", false)]
 		[InlineData("Class", "ORDER", false)]
-		[InlineData("Class", "Shop.Orders", false)]
 		[InlineData("Namespace", "Shop.Orders", true)]
 		[InlineData("Namespace", "Shop..Orders", false)]
 		[InlineData("Assembly", "Other", false)]

@@ -857,8 +857,9 @@ namespace ModelDesigner.Tools
         {
             try
             {
-                // If the name is rejected with InvalidNameException, an error is shown and the
-                // element keeps its old name. A cancelled or unchanged edit has a null Label.
+                // If the name is rejected with InvalidNameException, an error is shown, the
+                // element keeps its old name and the edit is cancelled, so the node shows it
+                // again. A cancelled or unchanged edit has a null Label.
                 if (e.Label != null)
                     SelectedElement.Name = e.Label;
                 e.Node.Text = SelectedElement.DisplayName;
@@ -866,6 +867,7 @@ namespace ModelDesigner.Tools
             }
             catch (InvalidNameException ex)
             {
+                e.CancelEdit = true;
                 Dialogs.ShowError(ex.Message);
             }
         }
