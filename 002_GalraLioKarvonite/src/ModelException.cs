@@ -10,15 +10,8 @@ namespace GalraLio.Karvonite
     [Serializable]
     public class ModelException : Exception, ISerializable
     {
-        public ModelException()
-        { }
-
         public ModelException(string message)
             : base(message)
-        { }
-
-        public ModelException(string message, Exception innerException)
-            : base(message, innerException)
         { }
 
         /// <summary>

@@ -8,21 +8,8 @@ namespace GalraLio.Karvonite
     {
         Boolean = -1,
         Byte = -2,
-        Char = -3,
-        Color = -4,
-        DateTime = -5,
-        Decimal = -6,
-        Double = -7,
-        Guid = -8,
-        Int16 = -9,
-        Int32 = -10,
-        Int64 = -11,
         Point = -12,
-        Rectangle = -13,
-        Single = -14,
-        Size = -15,
         String = -16,
-        TimeSpan = -17,
     }
 
     /// <summary>

@@ -219,7 +219,7 @@ namespace ModelDesigner.Tests.Modeling
 
 		private sealed class TestSurface : ModelingSurface
 		{
-			internal void Click(Point point, Point releasePoint)
+			internal void PressAndRelease(Point point, Point releasePoint)
 			{
 				OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
 				OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, releasePoint.X, releasePoint.Y, 0));
@@ -243,14 +243,14 @@ namespace ModelDesigner.Tests.Modeling
 				surface.Diagram = diagram;
 				// The sign of the Properties compartment, just below the two-line class header.
 				Point sign = new Point(vehicle.Left + 8, vehicle.Top + 54 + 6);
-				surface.Click(sign, sign);
+				surface.PressAndRelease(sign, sign);
 				Assert.True(vehicle.Height < expandedHeight);
 
 				Draw(diagram);
 				LinkShape link = diagram.GetLinkShapes()[0];
 				Assert.Equal(2, link.Points.Length);
 				Point middle = new Point(link.Points[0].X, (link.Points[0].Y + link.Points[1].Y) / 2);
-				surface.Click(middle, new Point(middle.X + 60, middle.Y));
+				surface.PressAndRelease(middle, new Point(middle.X + 60, middle.Y));
 			}
 			LinkShape bent = diagram.GetLinkShapes()[0];
 			Assert.False(bent.IsRouted);

@@ -16,7 +16,6 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 		private Rectangle bounds;
 		private Rectangle editBounds;
 		private ModelElement element;
-		private string name;
 		private Size textSize;
 
 		internal CompartmentItem(string name, Size textSize, Rectangle bounds, ModelElement element, Rectangle editBounds)
@@ -25,7 +24,6 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 			{
 				throw new ArgumentNullException("element");
 			}
-			this.name = name;
 			this.textSize = textSize;
 			this.bounds = bounds;
 			this.element = element;
@@ -45,11 +43,6 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 		internal ModelElement Element
 		{
 			get { return element; }
-		}
-
-		internal string Name
-		{
-			get { return name; }
 		}
 
 		/// <summary>
