@@ -162,12 +162,12 @@ namespace GalraLio.Karvonite
     }
 
     /// <summary>
-    /// Int32.Parse throws on a malformed reference. There is no catch here, unlike the enumeration
+    /// XmlConvert.ToInt32 throws on a malformed reference. There is no catch here, unlike the enumeration
     /// and predefined paths.
     /// </summary>
     static void DeserializeDomainObject(string value, ObjectSlot slot, PropertyElement property)
     {
-      int referenceId = Int32.Parse(value);
+      int referenceId = XmlConvert.ToInt32(value);
       object obj = GetDomainObject(slot, referenceId, property.PropertyType);
       property.SetValue(slot.Instance, obj);
     }
@@ -176,7 +176,7 @@ namespace GalraLio.Karvonite
     {
       foreach (string value in values)
       {
-        int referenceId = Int32.Parse(value);
+        int referenceId = XmlConvert.ToInt32(value);
         // Zero marks a null entry. It keeps its place so the list positions match what was saved.
         if (referenceId == 0)
         {

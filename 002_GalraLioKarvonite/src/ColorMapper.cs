@@ -12,8 +12,7 @@ namespace GalraLio.Karvonite
 
     internal override object Parse(string value)
     {
-      // Parses with the current culture, while Serialize writes with the invariant culture.
-      int argb = int.Parse(value);
+      int argb = int.Parse(value, CultureInfo.InvariantCulture);
       return Color.FromArgb(argb);
     }
 

@@ -15,7 +15,7 @@ namespace GalraLio.Karvonite
 
     internal override object Parse(string value)
     {
-      return Int32.Parse(value);
+      return XmlConvert.ToInt32(value);
     }
 
     internal override string Serialize(object obj)

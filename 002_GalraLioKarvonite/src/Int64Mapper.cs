@@ -7,8 +7,7 @@ namespace GalraLio.Karvonite {
 		}
 
 		internal override object Parse(string value) {
-			// Parses with the current culture, while Serialize writes XML invariant form.
-			return Int64.Parse(value);
+			return XmlConvert.ToInt64(value);
 		}
 
 		internal override string Serialize(object obj) {

@@ -86,14 +86,28 @@ namespace GalraLio.Karvonite
         /// <summary>
         /// The old index is cut off at IndexPosition, the new chunks are appended after the
         /// existing data, and then a fresh index is appended and the header is pointed at it.
+        /// Should the chunks fail to be written, the old index is put back where the header points.
         /// </summary>
         private void EndTransaction()
         {
             this.CheckInTransaction();
+            byte[] oldIndex = new byte[this.mainStream.Length - this.header.IndexPosition];
+            this.mainStream.Position = this.header.IndexPosition;
+            StreamManager.CopyStream(this.mainStream, oldIndex.Length, new MemoryStream(oldIndex));
             this.mainStream.SetLength(this.header.IndexPosition);
             this.mainStream.Flush();
             this.mainStream.Position = this.mainStream.Length;
-            this.transaction.Commit(this.mainStream);
+            try
+            {
+                this.transaction.Commit(this.mainStream);
+            }
+            catch
+            {
+                this.mainStream.SetLength(this.header.IndexPosition);
+                this.mainStream.Position = this.header.IndexPosition;
+                this.mainStream.Write(oldIndex, 0, oldIndex.Length);
+                throw;
+            }
             this.transaction.Dispose();
             this.transaction = null;
             this.header.TransactionActive = false;

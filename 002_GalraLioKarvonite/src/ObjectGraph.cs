@@ -41,7 +41,9 @@ namespace GalraLio.Karvonite {
 					IEnumerable collection = property.GetValue(obj) as IEnumerable;
 					if (collection != null) {
 						foreach (object item in collection) {
-							this.SearchReferences(objectSpace, item, property.PropagateRemove);
+							if (item != null) {
+								this.SearchReferences(objectSpace, item, property.PropagateRemove);
+							}
 						}
 					}
 				}

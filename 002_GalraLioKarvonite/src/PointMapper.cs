@@ -11,14 +11,14 @@ namespace GalraLio.Karvonite
         }
 
         /// <summary>
-        /// Expects "x,y"; more than two fragments are ignored, fewer throw. int.Parse uses the
-        /// current culture, while Serialize writes with the invariant culture.
+        /// Expects "x,y"; more than two fragments are ignored, fewer throw. Both Parse and
+        /// Serialize use the invariant culture.
         /// </summary>
         internal override object Parse(string value)
         {
             string[] fragments = value.Split(',');
-            int x = int.Parse(fragments[0]);
-            int y = int.Parse(fragments[1]);
+            int x = int.Parse(fragments[0], CultureInfo.InvariantCulture);
+            int y = int.Parse(fragments[1], CultureInfo.InvariantCulture);
             return new Point(x, y);
         }
 

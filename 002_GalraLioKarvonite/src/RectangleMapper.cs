@@ -10,10 +10,10 @@ namespace GalraLio.Karvonite {
 			// Expects "x,y,width,height", for example "10,20,300,200"; Serialize writes Left and
 			// Top as x and y.
 			string[] values = value.Split(',');
-			int x = Int32.Parse(values[0]);
-			int y = Int32.Parse(values[1]);
-			int width = Int32.Parse(values[2]);
-			int height = Int32.Parse(values[3]);
+			int x = Int32.Parse(values[0], CultureInfo.InvariantCulture);
+			int y = Int32.Parse(values[1], CultureInfo.InvariantCulture);
+			int width = Int32.Parse(values[2], CultureInfo.InvariantCulture);
+			int height = Int32.Parse(values[3], CultureInfo.InvariantCulture);
 			return new Rectangle(x, y, width, height);
 		}
 

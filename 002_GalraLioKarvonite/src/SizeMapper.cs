@@ -7,11 +7,11 @@ namespace GalraLio.Karvonite {
 		internal SizeMapper() : base(-15, typeof(Size)) { }
 
 		internal override object Parse(string value) {
-			// Expects "width,height", for example "640,480". Parsing uses the current culture,
-			// while Serialize uses the invariant culture.
+			// Expects "width,height", for example "640,480". Parse and Serialize both use the
+			// invariant culture.
 			string[] values = value.Split(',');
-			int width = Int32.Parse(values[0]);
-			int height = Int32.Parse(values[1]);
+			int width = Int32.Parse(values[0], CultureInfo.InvariantCulture);
+			int height = Int32.Parse(values[1], CultureInfo.InvariantCulture);
 			return new Size(width, height);
 		}
 

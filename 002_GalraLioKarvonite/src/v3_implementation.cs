@@ -116,10 +116,7 @@ namespace GalraLio.Karvonite
     internal sealed class Int16Mapper : PredefinedTypeMapper
     {
         internal Int16Mapper() : base(-9, typeof(Int16)) { }
-        /// <summary>
-        /// Int16.Parse uses the current culture, unlike the XmlConvert used by Serialize.
-        /// </summary>
-        internal override object Parse(string value) { return Int16.Parse(value); }
+        internal override object Parse(string value) { return XmlConvert.ToInt16(value); }
         internal override string Serialize(object obj) { return XmlConvert.ToString((Int16)obj); }
     }
     internal sealed class SingleMapper : PredefinedTypeMapper

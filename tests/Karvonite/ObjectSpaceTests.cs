@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GalraLio.Karvonite;
 using GalraLio.Karvonite.Advanced;
 using Xunit;
@@ -198,6 +200,35 @@ namespace ModelDesigner.Tests.Karvonite {
 			space.SaveChanges();
 			space = Reopen(space);
 			Assert.Equal("Late", ((Order) space.GetObjects(typeof(Order))[0]).Customer.Name);
+		}
+
+		[Fact]
+		public void K4_NullInACollection_IsStoredInItsPlace() {
+			ObjectSpace space = Open();
+			Order order = new Order();
+			order.Lines.Add(new Line { Qty = 3 });
+			order.Lines.Add(null);
+			space.Add(order);
+			space.SaveChanges();
+			space = Reopen(space);
+			Assert.Equal(new int?[] { 3, null }, ((Order) space.GetObjects(typeof(Order))[0]).Lines.Select(l => l == null ? (int?) null : l.Qty));
+		}
+
+		[Fact]
+		public void K5_NegativeNumbersLoadUnderACultureWithAnotherMinusSign() {
+			ObjectSpace space = Open();
+			space.Add(new Person { Name = "Cy", Age = -3 });
+			space.SaveChanges();
+			CultureInfo culture = (CultureInfo) CultureInfo.InvariantCulture.Clone();
+			culture.NumberFormat.NegativeSign = "~";
+			CultureInfo saved = CultureInfo.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = culture;
+			try {
+				space = Reopen(space);
+				Assert.Equal(-3, ((Person) space.GetObjects(typeof(Person))[0]).Age);
+			} finally {
+				Thread.CurrentThread.CurrentCulture = saved;
+			}
 		}
 
 		[Fact]

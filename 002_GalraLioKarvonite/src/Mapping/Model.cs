@@ -42,8 +42,7 @@ namespace GalraLio.Karvonite.Mapping
       {
         XmlDocument doc = new XmlDocument();
         doc.Load(fs);
-        // Assumes the root element is the second child, after the XML declaration.
-        XmlNode modelNode = doc.ChildNodes[1];
+        XmlNode modelNode = doc.DocumentElement;
         if (!XmlConvert.ToBoolean(modelNode.Attributes["IsValid"].Value)) throw new ModelException("Model file contains errors.");
 
         evolution = XmlConvert.ToInt32(modelNode.Attributes["Evolution"].Value);
