@@ -68,13 +68,16 @@ namespace GalraLio.Karvonite.Modeling {
       for(int i = 0; i < mappedType.Interfaces.Count; i++)
         interfaces[i] = mappedType.Interfaces[i].FullDisplayName;
       implements = string.Join(", ", interfaces);
-      // When BaseType is null, the earlier inheritance and inherits values are left as they were.
+      // When BaseType is null, the earlier inheritance and inherits values are cleared.
       if(mappedType.BaseType != null) {
         // The base class may not be in the model; SetInheritance then gets whatever FindClass
         // returns.
         ClassElement baseClass = Model.FindClass(mappedType.BaseType);
         SetInheritance(baseClass);
         inherits = mappedType.BaseType.FullDisplayName;
+      } else {
+        SetInheritance(null);
+        inherits = "";
       }
     }
 

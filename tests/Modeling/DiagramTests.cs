@@ -108,8 +108,11 @@ namespace ModelDesigner.Tests.Modeling
 			Assert.Same(Node(diagram, "Car"), link.SourceNode);
 			Assert.Same(Node(diagram, "Vehicle"), link.TargetNode);
 
+			ModelElement vehicle = Node(diagram, "Vehicle").Element;
 			diagram.Remove(Node(diagram, "Vehicle"));
 			Assert.Empty(diagram.GetLinkShapes());
+			diagram.Add(vehicle);
+			Assert.Same(Node(diagram, "Vehicle"), Assert.Single(diagram.GetLinkShapes()).TargetNode);
 		}
 
 		[Fact]
@@ -182,7 +185,7 @@ namespace ModelDesigner.Tests.Modeling
 		public void ZoomStopsAtItsLimits()
 		{
 			Model model;
-			ClassDiagram diagram = NewDiagram(out model, "Vehicle");
+			ClassDiagram diagram = NewDiagram(out model, "Vehicle", "Garage");
 
 			while (diagram.CanZoomIn)
 			{
@@ -197,6 +200,18 @@ namespace ModelDesigner.Tests.Modeling
 			Assert.Equal(10, diagram.Zoom);
 			diagram.Zoom = 1000;
 			Assert.Equal(400, diagram.Zoom);
+
+			// Wider than tall, narrower than the surface but taller: the height decides.
+			Node(diagram, "Vehicle").SetBounds(new Rectangle(0, 0, 300, 60));
+			Node(diagram, "Garage").SetBounds(new Rectangle(0, 170, 300, 60));
+			using (ModelingSurface surface = new ModelingSurface())
+			{
+				surface.Bounds = new Rectangle(0, 0, 400, 200);
+				surface.Diagram = diagram;
+				Draw(diagram);
+				surface.FitToWindow();
+				Assert.True(diagram.Height * diagram.Zoom / 100 <= surface.Height, diagram.Zoom + "%");
+			}
 		}
 
 		[Fact]
@@ -250,6 +265,8 @@ namespace ModelDesigner.Tests.Modeling
 				LinkShape link = diagram.GetLinkShapes()[0];
 				Assert.Equal(2, link.Points.Length);
 				Point middle = new Point(link.Points[0].X, (link.Points[0].Y + link.Points[1].Y) / 2);
+				surface.PressAndRelease(middle, new Point(middle.X + 1, middle.Y));
+				Assert.True(diagram.GetLinkShapes()[0].IsRouted);
 				surface.PressAndRelease(middle, new Point(middle.X + 60, middle.Y));
 			}
 			LinkShape bent = diagram.GetLinkShapes()[0];

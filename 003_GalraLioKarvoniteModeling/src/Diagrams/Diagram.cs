@@ -49,7 +49,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		private List<ModelElement> selectedElements = new List<ModelElement>();
 		private List<Shape> selectedShapes = new List<Shape>();
 		private List<Shape> shapes = new List<Shape>();
-		private float scale;
+		// The scale of the last drawing; until the diagram is drawn, GetImage() uses actual size.
+		private float scale = 1f;
 		private bool showGrid = false;
 		private int updateCounter;
 		private int width;
@@ -121,7 +122,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			{
 				return;
 			}
-			BeginUpdate();
+			BeginUpdate((shape is NodeShape) ? UpdateKind.Full : UpdateKind.Refresh);
 			try
 			{
 				shapes.Add(shape);
@@ -278,7 +279,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			};
 			Model.ElementParentChanged += delegate(object sender, ModelElementEventArgs e)
 			{
-				if (e.Element.Parent == Owner)
+				if (e.Element.Parent == Owner && e.Element.ShapeType != null)
 				{
 					Add(e.Element);
 				}
@@ -299,7 +300,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 
 		private void PrintPageHandler(object sender, PrintPageEventArgs e)
 		{
-			e.Graphics.DrawImage(GetPrintImage(e.PageSettings), 0, 0);
+			using (Bitmap image = GetPrintImage(e.PageSettings))
+			{
+				e.Graphics.DrawImage(image, 0, 0);
+			}
 			e.HasMorePages = false;
 		}
 

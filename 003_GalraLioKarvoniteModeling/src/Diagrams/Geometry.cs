@@ -193,6 +193,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams {
       pt = Point.Empty;
       Point pt1 = Point.Empty;
       Point pt2 = Point.Empty;
+      bool hit1 = false, hit2 = false;
       Vector[] vectors = new Vector[2];
       Vector v1 = new Vector(
         new Point(bounds.Left, bounds.Top),
@@ -218,6 +219,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams {
           // pt1 keeps the last hit of the loop, not the nearest one; minDistance is not used
           // afterwards.
           pt1 = pt;
+          hit1 = true;
           distance = MeasureDistance(origin, pt1);
           if(distance < minDistance)
             minDistance = distance;
@@ -244,23 +246,23 @@ namespace GalraLio.Karvonite.Modeling.Diagrams {
         if(GetIntersectionPoint(a, b, vectors[i].Start, vectors[i].End,
           out pt) == 1) {
           pt2 = pt;
+          hit2 = true;
           distance = MeasureDistance(origin, pt2);
           if(distance < minDistance)
             minDistance = distance;
         }
       }
-      // An empty point counts as no hit, so a real intersection at 0,0 is ignored.
-      if(!pt1.IsEmpty && !pt2.IsEmpty) {
+      if(hit1 && hit2) {
         double distance1 = MeasureDistance(origin, pt1);
         double distance2 = MeasureDistance(origin, pt2);
         pt = distance1 < distance2 ? pt1 : pt2;
         return true;
       }
-      if(pt1.IsEmpty && !pt2.IsEmpty) {
+      if(!hit1 && hit2) {
         pt = pt2;
         return true;
       }
-      if(pt2.IsEmpty && !pt1.IsEmpty) {
+      if(!hit2 && hit1) {
         pt = pt1;
         return true;
       }

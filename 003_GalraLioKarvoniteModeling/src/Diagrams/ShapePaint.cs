@@ -161,8 +161,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		}
 
 		/// <summary>
-		/// This brush is not disposed here. The function draws a minus sign when expanded and a
-		/// plus sign when collapsed, inset 2 pixels from the frame.
+		/// The function draws a minus sign when expanded and a plus sign when collapsed, inset 2
+		/// pixels from the frame.
 		/// </summary>
 		internal static void DrawCollapseExpandCompartmentSymbol(Graphics graphics, int x, int y, int size, bool expanded)
 		{
@@ -176,6 +176,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			Pen pen = Pens.Black;
 			
 			graphics.FillRectangle(brush, bounds);
+			brush.Dispose();
 			graphics.DrawRectangle(pen, bounds);
 
 			// Integer division, so an odd size puts the center one pixel above true center. For

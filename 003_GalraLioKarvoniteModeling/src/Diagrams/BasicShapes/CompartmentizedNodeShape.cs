@@ -135,7 +135,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes {
 
         public override bool ContainsElement(ModelElement element) {
             // If it is the current representing element, then we have it
-            if (Element == null) return false;
+            if (Element == element) return true;
 
             // Delegate the task to the container
             return Container.ContainsElement(element);
@@ -346,10 +346,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes {
             string info = GetInfo(index);
             if (string.IsNullOrEmpty(info)) return Size.Empty;
 
-            // Measuring always uses infoFont, whatever font is passed in.
-            Size size = graphics.MeasureString(info, infoFont).ToSize();
+            Size size = graphics.MeasureString(info, font).ToSize();
             Rectangle infoBounds = new Rectangle(x, y, Width - Diagram.GridSize, HeaderHeight);
-            graphics.DrawString(info, infoFont, Brushes.Black, infoBounds, stringFormat);
+            graphics.DrawString(info, font, Brushes.Black, infoBounds, stringFormat);
             return size;
         }
 

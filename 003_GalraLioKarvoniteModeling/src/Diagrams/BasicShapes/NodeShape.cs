@@ -142,13 +142,13 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
                 return new Point((movement > 0) ? Left : Right, y);
             }
 
-            // The side search makes at most half the height in steps, whatever the size of
-            // increment.
+            // The side search makes at most half the height in steps and, as on the top and
+            // bottom edges, stops at the node's corners.
             int hh = this.Height / 2;
             int m = (side == 3) ? this.Left : this.Right;
             y = this.Top + this.Height / 2;
 
-            for (int i = 0; i < hh; i++)
+            for (int i = 0; i < hh && y > this.Top && y < this.Bottom; i++)
             {
                 pt = new Point(m, y);
 

@@ -464,11 +464,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             }
             else
             {
-                // The dimension to fit is chosen by the diagram's aspect, not by which side
-                // overflows. One grid cell is kept as a margin, and integer division truncates.
-                // Example: Width 800, GridSize 10, diagram width 1580 wider than tall gives 790 *
-                // 100 / 1580 = 50.
-                if (this.Diagram.Width > this.Diagram.Height)
+                // The dimension to fit is the one that needs the smaller zoom. One grid cell is kept
+                // as a margin, and integer division truncates. Example: Width 800, GridSize 10,
+                // diagram width 1580 whose height fits at that zoom gives 790 * 100 / 1580 = 50.
+                if ((this.Width - Diagram.GridSize) * this.Diagram.Height < (this.Height - Diagram.GridSize) * this.Diagram.Width)
                 {
                     return (this.Width - Diagram.GridSize) * 100 / this.Diagram.Width;
                 }
@@ -535,8 +534,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                     if (dragDescriptor != null && dragDescriptor.Length > 0)
                     {
                         // Drag overlays are drawn only while the cursor position, in client
-                        // coordinates, lies within Bounds.
-                        if (this.Bounds.Contains(this.PointToClient(Cursor.Position)))
+                        // coordinates, lies within the client area.
+                        if (this.ClientRectangle.Contains(this.PointToClient(Cursor.Position)))
                         {
                             // Dragging shows every descriptor, Resizing shows the one shape, and
                             // Selecting shows the rubber-band rectangle.
@@ -673,7 +672,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             {
                 if (compartment.HitTestCollapseExpandSymbol(x, y))
                 {
-                    string message = shape.IsExpanded ? "Collapse Compartment" : "Expand Compartment";
+                    string message = compartment.IsExpanded ? "Collapse Compartment" : "Expand Compartment";
                     this.Diagram.Model.UndoEngine.BeginUndoScope(message);
                     try
                     {
@@ -1184,7 +1183,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             }
             else if (this.state == State.ResizingLine)
             {
-                this.ResizingLineStateMouseMove(deltaX, deltaY);
+                this.ResizingLineStateMouseMove(deltaX, deltaY, e);
             }
             else if (this.state == State.Selecting)
             {
@@ -1327,12 +1326,12 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             this.Invalidate();
         }
 
-        private void ResizingLineStateMouseMove(int deltaX, int deltaY)
+        private void ResizingLineStateMouseMove(int deltaX, int deltaY, MouseEventArgs e)
         {
             // The rubber band points stay where they are until dragStarted is set.
             if (!this.dragStarted)
             {
-                this.UpdateDragState(deltaX, deltaY);
+                this.UpdateDragState(e.X, e.Y);
 
                 if (!this.dragStarted)
                 {
@@ -1666,8 +1665,14 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
 
             this.tbEdit.ResetText();
             this.tbEdit.BorderStyle = BorderStyle.None;
-            // The font size is scaled by the zoom to match the drawn text.
+            // The font size is scaled by the zoom to match the drawn text. The font of the previous
+            // edit is disposed; the surface's own font, which the box shows at first, is not.
+            Font font = this.tbEdit.Font;
             this.tbEdit.Font = new Font(this.editDescriptor.FontName, this.editDescriptor.FontSize * scale, this.editDescriptor.FontStyle);
+            if (font != this.Font)
+            {
+                font.Dispose();
+            }
             this.tbEdit.BackColor = this.editDescriptor.BackColor;
             this.tbEdit.ForeColor = this.editDescriptor.ForeColor;
             this.tbEdit.Multiline = this.editDescriptor.Multiline;
@@ -1760,6 +1765,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                 {
                     this.components.Dispose();
                 }
+                this.ClearToolTip();
             }
             base.Dispose(disposing);
         }
