@@ -95,8 +95,8 @@ namespace ModelDesigner
         }
 
         /// <summary>
-        /// Returns false only when the user cancels, which callers treat as "abort the operation".
-        /// No discards the changes. Yes saves, which may itself show the Save As dialog. An absent
+        /// Returns false only when the user cancels, here or in the Save As dialog that Yes may
+        /// show, which callers treat as "abort the operation". No discards the changes. An absent
         /// or unmodified model needs no prompt.
         /// </summary>
         private bool EnsureSaved()
@@ -108,7 +108,7 @@ namespace ModelDesigner
                 return false;
             if (result == DialogResult.Yes)
                 Save(false);
-            return true;
+            return result == DialogResult.No || !IDE.Model.Modified;
         }
 
         private void ErrorListUpdatedHandler(object sender, EventArgs e)
@@ -929,8 +929,8 @@ namespace ModelDesigner
 
         private void DoDiagramExportToImageCommand()
         {
-            ExportDiagramForm dialog = new ExportDiagramForm();
-            dialog.ShowDialog();
+            using (ExportDiagramForm dialog = new ExportDiagramForm())
+                dialog.ShowDialog();
         }
 
         private void DoDiagramLayoutOptimizeSizesCommand(Diagram diagram)

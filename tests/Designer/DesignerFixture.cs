@@ -86,10 +86,11 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		/// <summary>
-		/// Runs action and answers the modal dialog or message box it shows: answer gets the box
-		/// once it is up and must close it. A failed answer cancels the box and fails the test.
+		/// Runs action and answers the modal dialog or message box it shows (the one with that
+		/// title, where one is given): answer gets the box once it is up and must close it. A
+		/// failed answer cancels the box and fails the test.
 		/// </summary>
-		internal static void Modal(Action action, Action<Form> answer)
+		internal static void Modal(Action action, Action<Form> answer, string title = null)
 		{
 			bool answered = false;
 			Exception failure = null;
@@ -98,7 +99,7 @@ namespace ModelDesigner.Tests.Designer
 				timer.Interval = 50;
 				timer.Tick += delegate {
 					Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-					if (box == null)
+					if (box == null || (title != null && box.Text != title))
 						return;
 					timer.Stop();
 					answered = true;

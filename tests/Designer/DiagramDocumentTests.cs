@@ -88,6 +88,12 @@ namespace ModelDesigner.Tests.Designer
 			ide.Run("Window.CloseAllDocuments");
 			Assert.Null(overview.Surface);
 			Assert.False(ide.Get<ToolStripMenuItem>("tsmiDiagram").Available);
+
+			// An undo after closing leaves the closed document's surface alone.
+			IDE.ModelView.Select(ns);
+			DesignerFixture.Get<ToolStripItem>(IDE.ModelView, "tsmiAddComment").PerformClick();
+			ide.Run("Edit.Undo");
+			Assert.Same(diagram, surface.Diagram);
 		}
 
 		[Fact]
@@ -194,15 +200,16 @@ namespace ModelDesigner.Tests.Designer
 		{
 			Open("Vehicle");
 			NamespaceElement other = IDE.Model.AddNewNamespace((AssemblyElement)ns.Parent);
+			string folder = Directory.CreateDirectory(Path.Combine(ide.Dir, "export.to")).FullName;
 			DesignerFixture.Modal(() => ide.Run("Diagram.ExportToImage"), form => {
-				form.Controls.Find("tbExportLocation", true)[0].Text = ide.Dir;
+				form.Controls.Find("tbExportLocation", true)[0].Text = folder;
 				((ComboBox)form.Controls.Find("comboDiagrams", true)[0]).SelectedIndex = 2;
 				((ComboBox)form.Controls.Find("comboZoom", true)[0]).SelectedItem = "200%";
 				((Button)form.Controls.Find("btnExport", true)[0]).PerformClick();
 			});
-			using (Bitmap image = new Bitmap(Path.Combine(ide.Dir, ns.Name.Replace('.', '_') + ".Png")))
+			using (Bitmap image = new Bitmap(Path.Combine(folder, ns.Name.Replace('.', '_') + ".Png")))
 				Assert.Equal(diagram.GetImage(2f).Width, image.Width);
-			Assert.True(File.Exists(Path.Combine(ide.Dir, other.Name + ".Png")));
+			Assert.True(File.Exists(Path.Combine(folder, other.Name + ".Png")));
 		}
 
 		/// <summary>The bounds of what is drawn on white.</summary>

@@ -127,6 +127,12 @@ namespace ModelDesigner.Tests.Designer
 			DesignerFixture.Modal(() => ide.Click("tsmiFileClose"), DialogResult.Yes);
 			Assert.Null(IDE.Model);
 			Assert.Equal("Car", new Model(file).GetElements(typeof(ClassElement)).Single().Name);
+
+			// Yes to saving a model never saved, then Cancel in Save As: the model stays open.
+			ide.NewModel("Vehicle");
+			DesignerFixture.Modal(() => DesignerFixture.Modal(() => ide.Click("tsmiFileClose"), DialogResult.Yes),
+				box => box.DialogResult = DialogResult.Cancel, "Save Model As");
+			Assert.NotNull(IDE.Model);
 		}
 
 		[Fact]

@@ -452,9 +452,11 @@ namespace ModelDesigner.Documents
 		/// </summary>
 		protected override void PrintCore()
 		{
-			PrintDiagramForm printForm = new PrintDiagramForm();
-			printForm.PageSettings = ((IFileCommands)this).PageSettings;
-			printForm.ShowDialog();
+			using (PrintDiagramForm printForm = new PrintDiagramForm())
+			{
+				printForm.PageSettings = ((IFileCommands)this).PageSettings;
+				printForm.ShowDialog();
+			}
 		}
 
 		/// <summary>
@@ -473,6 +475,14 @@ namespace ModelDesigner.Documents
 		{
 			if (disposing && components != null)
 				components.Dispose();
+			// The model outlives its documents, so its handlers are removed here.
+			if (disposing && Model != null)
+			{
+				Model.Undone -= ModelUndoneHandler;
+				Model.Changed -= ModelChangedHandler;
+				Model.Saved -= ModelChangedHandler;
+				Model.Undone -= ModelChangedHandler;
+			}
 			base.Dispose(disposing);
 		}
 
@@ -624,12 +634,17 @@ namespace ModelDesigner.Documents
 		/// <param name="diagram">Diagram to be edited by this document.</param>
 		internal void SetDiagram(Diagram diagram)
 		{
-			// Each call adds three more anonymous handlers, and they are never removed, so this
-			// should be called once per document.
+			// Each call adds three more handlers, removed only when the document is disposed, so
+			// this should be called once per document.
 			surface.Diagram = diagram;
-			IDE.Model.Changed += delegate { UpdateTitle(); };
-			IDE.Model.Saved += delegate { UpdateTitle(); };
-			IDE.Model.Undone += delegate { UpdateTitle(); };
+			IDE.Model.Changed += ModelChangedHandler;
+			IDE.Model.Saved += ModelChangedHandler;
+			IDE.Model.Undone += ModelChangedHandler;
+		}
+
+		private void ModelChangedHandler(object sender, EventArgs e)
+		{
+			UpdateTitle();
 		}
 
 		#endregion //Internal Properties

@@ -58,12 +58,12 @@ namespace ModelDesigner.Presentation {
 
             ClassDiagram classDiagram = diagram as ClassDiagram;
             if (classDiagram != null) {
+                // Dots in the owner's name, not in the folder, become underscores before the
+                // extension is set. This way ChangeExtension does not treat part of the owner's
+                // name as an extension. For example, an owner named Core.Model exported as PNG
+                // gets the file name Core_Model.Png.
                 fileName = Path.Combine(this.tbExportLocation.Text,
-                                        classDiagram.Owner.Name);
-                // Dots become underscores before the extension is set. This way ChangeExtension
-                // does not treat part of the owner's name as an extension. For example, an owner
-                // named Core.Model exported as PNG gets the file name Core_Model.Png.
-                fileName = fileName.Replace(".", "_");
+                                        classDiagram.Owner.Name.Replace(".", "_"));
                 // The extension comes from ImageFormat.ToString(), so it is "Png" or "Jpeg", not
                 // the "*.jpg" shown in the combo.
                 fileName = Path.ChangeExtension(fileName, imageFormat.ToString());
@@ -177,13 +177,14 @@ namespace ModelDesigner.Presentation {
         }
 
         private void btnBrowse_Click(object sender, EventArgs e) {
-            FolderBrowserDialog dlgFolder = new FolderBrowserDialog();
-            dlgFolder.Description = "Select the folder you wish the diagrams to be exported to.";
-            // The browser starts at the folder currently typed in.
-            dlgFolder.SelectedPath = this.tbExportLocation.Text;
+            using (FolderBrowserDialog dlgFolder = new FolderBrowserDialog()) {
+                dlgFolder.Description = "Select the folder you wish the diagrams to be exported to.";
+                // The browser starts at the folder currently typed in.
+                dlgFolder.SelectedPath = this.tbExportLocation.Text;
 
-            if (dlgFolder.ShowDialog() == DialogResult.OK) {
-                this.tbExportLocation.Text = dlgFolder.SelectedPath;
+                if (dlgFolder.ShowDialog() == DialogResult.OK) {
+                    this.tbExportLocation.Text = dlgFolder.SelectedPath;
+                }
             }
         }
 

@@ -63,6 +63,8 @@ namespace ModelDesigner.Rendering {
             // painted area changes size or position. Strips of differing sizes sharing this
             // instance cause a rebuild on each switch.
             if (backgroundBrush == null || e.AffectedBounds != bounds) {
+                if (backgroundBrush != null)
+                    backgroundBrush.Dispose();
                 backgroundBrush = CreateBrush(e.AffectedBounds);
                 bounds = e.AffectedBounds;
             }

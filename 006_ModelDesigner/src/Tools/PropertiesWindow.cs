@@ -41,16 +41,20 @@ namespace ModelDesigner.Tools
 
             this.ShowDescription = true;
             this.SortByCategory();
-            IDE.ModelFileOpened += delegate(Object e, EventArgs m)
-            {
-                // A new handler is attached to each model that gets opened, so any model change
-                // repaints the grid values.
-                IDE.Model.Changed += delegate(Object am, EventArgs an)
-                {
-                    this.propertyGrid1.Refresh();
-                };
-            };
+            IDE.ModelFileOpened += new EventHandler(ModelFileOpenedHandler);
             IDE.ModelFileClosed += new EventHandler(ModelFileClosedHandler);
+        }
+
+        private void ModelFileOpenedHandler(Object sender, EventArgs e)
+        {
+            // A handler is attached to each model that gets opened, so any model change repaints
+            // the grid values.
+            IDE.Model.Changed += new EventHandler(ModelChangedHandler);
+        }
+
+        private void ModelChangedHandler(Object sender, EventArgs e)
+        {
+            this.propertyGrid1.Refresh();
         }
 
         private void ModelFileClosedHandler(Object sender, EventArgs e)
@@ -325,6 +329,16 @@ namespace ModelDesigner.Tools
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                // The IDE's events are static and the model outlives this window.
+                IDE.ModelFileOpened -= new EventHandler(ModelFileOpenedHandler);
+                IDE.ModelFileClosed -= new EventHandler(ModelFileClosedHandler);
+                if (IDE.Model != null)
+                    IDE.Model.Changed -= new EventHandler(ModelChangedHandler);
+                if (boldFont != null)
+                    boldFont.Dispose();
             }
             base.Dispose(disposing);
         }
