@@ -358,7 +358,7 @@ namespace GalraLio.Environment {
 	/// <summary>
 	/// Manages commands.
 	/// </summary>
-	public sealed class CommandManager {
+	public sealed class CommandManager : IDisposable {
 
 		private static Collection<ToolStripItem> list = new Collection<ToolStripItem>();
 
@@ -372,9 +372,16 @@ namespace GalraLio.Environment {
 
 		public CommandManager(bool hideButtons) {
 			this.hideButtons = hideButtons;
-			// The manager subscribes to the static Application.Idle event and never unsubscribes,
-			// so Update is raised on every idle pass for as long as the process lives.
+			// The manager subscribes to the static Application.Idle event until it is disposed, so
+			// Update is raised on every idle pass until then.
 			Application.Idle += new EventHandler(OnIdle);
+		}
+
+		/// <summary>
+		/// Stops the updates on idle; the form that owns the manager calls it when it is disposed.
+		/// </summary>
+		public void Dispose() {
+			Application.Idle -= new EventHandler(OnIdle);
 		}
 
 		public Command Add(string name, params ToolStripItem[] clients) {

@@ -179,7 +179,7 @@ namespace GalraLio.UndoSystem
         {
             if (count > redoBlocks.Count)
             {
-                throw new ArgumentOutOfRangeException("Not enough redo blocks.", "count");
+                throw new ArgumentOutOfRangeException("count", "Not enough redo blocks.");
             }
             BeginBatchAction();
             try
@@ -320,7 +320,7 @@ namespace GalraLio.UndoSystem
         {
             if (count > undoBlocks.Count)
             {
-                throw new ArgumentOutOfRangeException("Not enough undo blocks.", "count");
+                throw new ArgumentOutOfRangeException("count", "Not enough undo blocks.");
             }
             BeginBatchAction();
             try

@@ -32,7 +32,7 @@ namespace ModelDesigner
         /// </summary>
         private const string modelSettingsFile = "kvtmodelsettings";
 
-        private CommandManager commands = new CommandManager();
+        private CommandManager commands;
         private DockableWindow activeDockableWindow;
         /// <summary>
         /// Nesting depth of BeginWait/EndWait pairs. The wait cursor is switched on only on the 0
@@ -383,6 +383,8 @@ namespace ModelDesigner
             {
                 if (components != null)
                     components.Dispose();
+                if (commands != null)
+                    commands.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using GalraLio.Environment;
@@ -25,6 +26,12 @@ namespace ModelDesigner.Tests.Environment {
 			cancel = true;
 			command.Execute();
 			Assert.Equal(new[] { "update", "first False" }, calls);
+
+			calls.Clear();
+			Application.RaiseIdle(EventArgs.Empty);
+			manager.Dispose();
+			Application.RaiseIdle(EventArgs.Empty);
+			Assert.Equal(new[] { "update" }, calls);
 		}
 
 		[Fact]
