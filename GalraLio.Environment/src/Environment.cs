@@ -360,7 +360,7 @@ namespace GalraLio.Environment {
 	/// </summary>
 	public sealed class CommandManager : IDisposable {
 
-		private static Collection<ToolStripItem> list = new Collection<ToolStripItem>();
+		private static Collection<ToolStripItem> keptItems = new Collection<ToolStripItem>();
 
 		private bool hideButtons;
 		private Collection<Command> commands = new Collection<Command>();
@@ -416,13 +416,12 @@ namespace GalraLio.Environment {
 			this.RaiseUpdate();
 			CommandCancelEventArgs ev = new CommandCancelEventArgs(command, clickedItem);
 			if (this.CommandExecuting != null) {
-				foreach (Delegate handler in this.CommandExecuting.GetInvocationList()) {
-					CommandCancelEventHandler h = (CommandCancelEventHandler)handler;
+				foreach (CommandCancelEventHandler handler in this.CommandExecuting.GetInvocationList()) {
 					// Cancel is reset before each handler so one handler's decision does not carry
 					// over; the first handler that cancels stops the remaining handlers and
 					// CommandExecuted is not raised.
 					ev.Cancel = false;
-					h(this, ev);
+					handler(this, ev);
 					if (ev.Cancel)
 						return;
 				}
@@ -470,7 +469,7 @@ namespace GalraLio.Environment {
 			if (items.Count == 0) return;
 			// The list is static, so this method shares one buffer across all callers and must
 			// only run on the UI thread, one call at a time.
-			list.Clear();
+			keptItems.Clear();
 			ToolStripItem previous = null;
 
 			// Keeps a separator only after a visible non-separator, so leading separators and runs
@@ -478,25 +477,25 @@ namespace GalraLio.Environment {
 			foreach (ToolStripItem item in items) {
 				if (item is ToolStripSeparator) {
 					if (previous != null && !(previous is ToolStripSeparator)) {
-						list.Add(item);
+						keptItems.Add(item);
 						previous = item;
 					}
 				} else if (item.Available) {
-					list.Add(item);
+					keptItems.Add(item);
 					previous = item;
 				}
 			}
 
-			if (list.Count == 0) return;
+			if (keptItems.Count == 0) return;
 			// A trailing separator is removed; for example visible items A, sep, B, sep keep only
 			// A, sep, B.
-			if (list[list.Count - 1] is ToolStripSeparator)
-				list.RemoveAt(list.Count - 1);
+			if (keptItems[keptItems.Count - 1] is ToolStripSeparator)
+				keptItems.RemoveAt(keptItems.Count - 1);
 
 			// Everything is hidden first and then only the kept items are shown, so an item's own
 			// Available state is overwritten by this pass.
 			foreach (ToolStripItem item in items) item.Available = false;
-			foreach (ToolStripItem item in list) item.Available = true;
+			foreach (ToolStripItem item in keptItems) item.Available = true;
 		}
 
 		public Command this[string name] {
