@@ -147,28 +147,28 @@ namespace GalraLio.UndoSystem
 
         public string[] GetRedoActionNames()
         {
-            string[] local = new string[redoBlocks.Count];
-            int num = 0;
+            string[] names = new string[redoBlocks.Count];
+            int index = 0;
             // Stack enumeration runs from the top, so index 0 is the next step to redo.
             foreach (UndoBlock block in redoBlocks)
             {
-                local[num] = block.ActionName;
-                num++;
+                names[index] = block.ActionName;
+                index++;
             }
-            return local;
+            return names;
         }
 
         public string[] GetUndoActionNames()
         {
-            string[] local = new string[undoBlocks.Count];
-            int num = 0;
+            string[] names = new string[undoBlocks.Count];
+            int index = 0;
             // Index 0 is the step the next Undo would reverse.
             foreach (UndoBlock block in undoBlocks)
             {
-                local[num] = block.ActionName;
-                num++;
+                names[index] = block.ActionName;
+                index++;
             }
-            return local;
+            return names;
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace GalraLio.UndoSystem
                     block.Dispose();
 
                     // Redo raises the same Undone event as Undo.
-                    if (((Undone != null)) && (batchActionCounter == 0))
+                    if ((Undone != null) && (batchActionCounter == 0))
                     {
                         Undone(this, EventArgs.Empty);
                     }
@@ -259,7 +259,7 @@ namespace GalraLio.UndoSystem
                 {
                     return null;
                 }
-                return redoBlocks.Peek(); ;
+                return redoBlocks.Peek();
             }
         }
 
@@ -301,7 +301,7 @@ namespace GalraLio.UndoSystem
                         block.Execute();
                     }
                     block.Dispose();
-                    if (((Undone != null)) && (batchActionCounter == 0))
+                    if ((Undone != null) && (batchActionCounter == 0))
                     {
                         Undone(this, EventArgs.Empty);
                     }
@@ -357,7 +357,7 @@ namespace GalraLio.UndoSystem
                 {
                     return null;
                 }
-                return undoBlocks.Peek(); ;
+                return undoBlocks.Peek();
             }
         }
 
