@@ -29,21 +29,21 @@ namespace GalraLio.Karvonite.Modeling
         /// Protected is tested before protected internal because the two are distinct metadata
         /// flags; anything unmatched, including protected-and-internal, is reported as Public.
         /// </summary>
-        private MemberVisibility GetAccessModifier(MethodBase metd)
+        private MemberVisibility GetAccessModifier(MethodBase method)
         {
-            if (metd.IsFamily)
+            if (method.IsFamily)
             {
                 return MemberVisibility.Protected;
             }
-            if (metd.IsFamilyOrAssembly)
+            if (method.IsFamilyOrAssembly)
             {
                 return MemberVisibility.ProtectedInternal;
             }
-            if (metd.IsPrivate)
+            if (method.IsPrivate)
             {
                 return MemberVisibility.Private;
             }
-            if (metd.IsAssembly)
+            if (method.IsAssembly)
             {
                 return MemberVisibility.Internal;
             }
