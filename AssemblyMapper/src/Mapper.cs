@@ -25,8 +25,7 @@ namespace GalraLio.Karvonite.Modeling
         /// </summary>
         private Assembly ModelReflectionOnlyResolveEventHandler(object sender, ResolveEventArgs e)
         {
-            Assembly assembly = Assembly.ReflectionOnlyLoad(e.Name);
-            return assembly;
+            return Assembly.ReflectionOnlyLoad(e.Name);
 #pragma warning restore BCL0001 // Application defines an assembly load event, which interferes with Visual Studio. Recommend setting CurrentDomain.AssemblyResolve instead.
         }
         #endregion
