@@ -258,10 +258,7 @@ namespace GalraLio.Karvonite.Modeling {
 		}
 
 		internal ModelElement CreateElement(Type type, ModelElement parent) {
-			object[] args;
-			args = new object[] { parent };
-
-			return CreateElement(type, args);
+			return CreateElement(type, new object[] { parent });
 		}
 
 		internal DisplayManager DisplayManager {
@@ -564,8 +561,7 @@ namespace GalraLio.Karvonite.Modeling {
 		}
 
 		public Diagram FindDiagram(Guid guid) {
-			foreach (ModelElement element in GetElements(typeof(NamespaceElement))) {
-				NamespaceElement namespaceElement = (NamespaceElement)element;
+			foreach (NamespaceElement namespaceElement in GetElements(typeof(NamespaceElement))) {
 				if (namespaceElement.ClassDiagram.Guid == guid) {
 					return namespaceElement.ClassDiagram;
 				}
