@@ -199,7 +199,7 @@ namespace ModelDesigner.Tests.Modeling {
 			NamespaceElement ns;
 			NewModel(out ns, "Supplier");
 			Class(ns, "Supplier").Name = "Nowhere";
-			Assert.Equal(new[] { 1010 }, ErrorNumbers(Class(ns, "Nowhere")));
+			Assert.Equal(new[] { ModelElementError.ClassNotFound }, ErrorNumbers(Class(ns, "Nowhere")));
 		}
 
 		[Theory]
