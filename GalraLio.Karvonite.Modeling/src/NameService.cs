@@ -8,17 +8,17 @@ namespace GalraLio.Karvonite.Modeling {
 
 		/// <summary>
 		/// Tries serial numbers from 1 upward and rescans after each clash; for prefix "Table" with
-		/// Table1 and Table2 taken, it returns Table3, and with no nodes, Table1.
+		/// Table1 and Table2 taken, it returns Table3, and with no elements, Table1.
 		/// </summary>
-		internal static String CreateName(IEnumerable<ModelElement> nodes, String prefix) {
+		internal static String CreateName(IEnumerable<ModelElement> elements, String prefix) {
 			Int32 serial = 1;
 			Boolean found = false;
 			String result = "";
 			while (false == found) {
 				found = true;
 				result = prefix + serial.ToString();
-				foreach (ModelElement node in nodes) {
-					if(0 == String.Compare(node.Name, result, StringComparison.OrdinalIgnoreCase)) {
+				foreach (ModelElement element in elements) {
+					if(0 == String.Compare(element.Name, result, StringComparison.OrdinalIgnoreCase)) {
 						found = false;
 						serial++;
 						break;
