@@ -153,12 +153,12 @@ namespace GalraLio.Karvonite
             {
                 // Reserves the header area; the empty index starts right after it at offset 8124,
                 // which is also the IndexPosition recorded in the header.
-                stream.SetLength(8124);
+                stream.SetLength(HeaderCapacity);
                 stream.Position = stream.Length;
                 ObjectLibraryIndex index = new ObjectLibraryIndex();
                 index.Write(stream);
                 ObjectLibraryHeader libraryHeader = new ObjectLibraryHeader(this.ObjectSpace);
-                libraryHeader.IndexPosition = 8124;
+                libraryHeader.IndexPosition = HeaderCapacity;
                 stream.Position = 0;
                 libraryHeader.Write(stream);
                 stream.Flush();
@@ -169,8 +169,7 @@ namespace GalraLio.Karvonite
         {
             using (MemoryStream data = this.GetObjectData(slot))
             {
-                BinaryObject binObject = new BinaryObject(data);
-                return binObject;
+                return new BinaryObject(data);
             }
         }
 
