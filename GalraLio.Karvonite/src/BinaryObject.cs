@@ -48,18 +48,18 @@ namespace GalraLio.Karvonite
       {
         reader.MoveToContent();
 
-        this.id = XmlConvert.ToInt32(reader.GetAttribute("Id"));
-        this.classId = XmlConvert.ToInt32(reader.GetAttribute("C"));
+        this.id = XmlConvert.ToInt32(reader.GetAttribute(BinaryKeys.Id));
+        this.classId = XmlConvert.ToInt32(reader.GetAttribute(BinaryKeys.ClassId));
 
         reader.Read();
-        while (reader.Name == "P")
+        while (reader.Name == BinaryKeys.PropertyNode)
         {
-          int id = XmlConvert.ToInt32(reader.GetAttribute("Id"));
+          int id = XmlConvert.ToInt32(reader.GetAttribute(BinaryKeys.Id));
           // The kind is written as its integer value. Enum.Parse accepts numeric strings, so the
           // stored number maps back to the enum member.
-          MappingKind mappingKind = (MappingKind)Enum.Parse(typeof(MappingKind), reader.GetAttribute("M"), true);
-          int typeId = XmlConvert.ToInt32(reader.GetAttribute("T"));
-          string value = reader.GetAttribute("V");
+          MappingKind mappingKind = (MappingKind)Enum.Parse(typeof(MappingKind), reader.GetAttribute(BinaryKeys.MappingKind), true);
+          int typeId = XmlConvert.ToInt32(reader.GetAttribute(BinaryKeys.TypeId));
+          string value = reader.GetAttribute(BinaryKeys.Value);
           this.AddProperty(id, mappingKind, typeId, value);
 
           reader.Read();
@@ -397,18 +397,18 @@ namespace GalraLio.Karvonite
 
     internal void WriteXml(XmlWriter writer)
     {
-      writer.WriteStartElement("O");
-      writer.WriteAttributeString("Id", XmlConvert.ToString(this.id));
-      writer.WriteAttributeString("C", XmlConvert.ToString(this.classId));
+      writer.WriteStartElement(BinaryKeys.ObjectNode);
+      writer.WriteAttributeString(BinaryKeys.Id, XmlConvert.ToString(this.id));
+      writer.WriteAttributeString(BinaryKeys.ClassId, XmlConvert.ToString(this.classId));
 
       foreach (BinaryProperty p in this.properties)
       {
-        writer.WriteStartElement("P");
-        writer.WriteAttributeString("Id", p.Id.ToString());
+        writer.WriteStartElement(BinaryKeys.PropertyNode);
+        writer.WriteAttributeString(BinaryKeys.Id, p.Id.ToString());
         // The mapping kind is stored as an integer so the reader can parse it back.
-        writer.WriteAttributeString("M", ((int)p.MappingKind).ToString());
-        writer.WriteAttributeString("T", p.MappedTypeId.ToString());
-        writer.WriteAttributeString("V", p.Value);
+        writer.WriteAttributeString(BinaryKeys.MappingKind, ((int)p.MappingKind).ToString());
+        writer.WriteAttributeString(BinaryKeys.TypeId, p.MappedTypeId.ToString());
+        writer.WriteAttributeString(BinaryKeys.Value, p.Value);
         writer.WriteEndElement();
       }
       writer.WriteEndElement();
