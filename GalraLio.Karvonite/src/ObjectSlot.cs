@@ -28,7 +28,7 @@ namespace GalraLio.Karvonite
     ObjectState state;
     int version = 1;
 
-    static char[] separatorArg = new char[] { '|' };
+    static char[] headerSeparator = new char[] { '|' };
 
     #region Constructor
 
@@ -265,7 +265,7 @@ namespace GalraLio.Karvonite
     internal ObjectState GetState()
     {
       if (this.HasInstance && this.ShouldTrackChanges && state == ObjectState.Unchanged && 
-        !classElement.AssistsChangeTracking && !BinaryObject.IsSameContent(snapshot, new BinaryObject(this)))
+        !classElement.SupportsChangeTracking && !BinaryObject.IsSameContent(snapshot, new BinaryObject(this)))
       {
         EnsureModified();
       }
@@ -280,10 +280,10 @@ namespace GalraLio.Karvonite
     internal static ObjectSlot Parse(ObjectSpace objectSpace, string value, long position, long length, long capacity)
     {
       if (value == null) throw new ArgumentNullException("value");
-      string[] HeaderArg = value.Split(separatorArg);
-      int id = int.Parse(HeaderArg[0], CultureInfo.InvariantCulture);
-      int classId = int.Parse(HeaderArg[1], CultureInfo.InvariantCulture);
-      int version = int.Parse(HeaderArg[2], CultureInfo.InvariantCulture);
+      string[] headerParts = value.Split(headerSeparator);
+      int id = int.Parse(headerParts[0], CultureInfo.InvariantCulture);
+      int classId = int.Parse(headerParts[1], CultureInfo.InvariantCulture);
+      int version = int.Parse(headerParts[2], CultureInfo.InvariantCulture);
 
       return new ObjectSlot(objectSpace, id, classId, version, position, length, capacity);
     }

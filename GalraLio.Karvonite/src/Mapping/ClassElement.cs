@@ -71,7 +71,7 @@ namespace GalraLio.Karvonite.Mapping {
 			this.declaredProperties = new PropertyElementCollection(elements);
 		}
 
-		internal bool AssistsChangeTracking {
+		internal bool SupportsChangeTracking {
 			get {
 				return this.supportsChangeTracking;
 			}
