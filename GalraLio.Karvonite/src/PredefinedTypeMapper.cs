@@ -85,15 +85,13 @@ namespace GalraLio.Karvonite {
 		/// <summary>
 		/// Needs an exact match on the assembly-qualified name, including version and culture.
 		/// </summary>
-		internal static PredefinedTypeMapper GetTypeMapper(string assemblyQualifedName) {
-			if (assemblyQualifedName == null) {
-				throw new ArgumentNullException("assemblyQualifedName");
+		internal static PredefinedTypeMapper GetTypeMapper(string assemblyQualifiedName) {
+			if (assemblyQualifiedName == null) {
+				throw new ArgumentNullException("assemblyQualifiedName");
 			}
-			PredefinedTypeMapper typeMapper;
 			foreach (PredefinedTypeMapper mapper in PredefinedTypeMapper.mappersById.Values) {
-				if (mapper.mappedType.AssemblyQualifiedName == assemblyQualifedName) {
-					typeMapper = mapper;
-					return typeMapper;
+				if (mapper.mappedType.AssemblyQualifiedName == assemblyQualifiedName) {
+					return mapper;
 				}
 			}
 			return null;
