@@ -439,7 +439,6 @@ namespace GalraLio.Karvonite
                 // stable while AddCore creates new slots.
                 List<ObjectSlot> changedSlots = new List<ObjectSlot>(GetChangedSlots());
                 Dictionary<int, object> added = new Dictionary<int, object>();
-                int cycle = 0;
                 foreach (ObjectSlot slot in changedSlots)
                 {
                     // A class without domain types has no references to follow, so its graph is
@@ -448,7 +447,6 @@ namespace GalraLio.Karvonite
                         foreach (ObjectSlot newSlot in AddCore(slot.Instance))
                             if (added.ContainsKey(newSlot.Id) == false)
                                 added.Add(newSlot.Id, newSlot.Instance);
-                    cycle++;
                 }
             }
             finally
