@@ -245,8 +245,8 @@ namespace GalraLio.Karvonite
       {
         ObjectSpace objectSpace = slot.ObjectSpace;
 
-        ObjectSlot s = objectSpace.GetSlot(referenceId);
-        if (s != null && !s.IsDeleted && destinationType.IsAssignableFrom(s.ClassElement.MappedType))
+        ObjectSlot referencedSlot = objectSpace.GetSlot(referenceId);
+        if (referencedSlot != null && !referencedSlot.IsDeleted && destinationType.IsAssignableFrom(referencedSlot.ClassElement.MappedType))
         {
           // A self-reference returns the instance being built. This avoids going through the other
           // slot's Instance getter, which would try to construct it again.
@@ -254,7 +254,7 @@ namespace GalraLio.Karvonite
           {
             return slot.Instance;
           }
-          return s.Instance;
+          return referencedSlot.Instance;
         }
       }
       return null;
