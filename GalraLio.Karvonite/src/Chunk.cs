@@ -37,7 +37,7 @@ namespace GalraLio.Karvonite
 		}
 		#endregion
 
-		#region Fininalization
+		#region Finalization
 		public void Dispose()
 		{
 			// Null check makes repeated Dispose calls harmless.
