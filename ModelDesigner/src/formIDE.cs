@@ -523,7 +523,7 @@ namespace ModelDesigner
                 this.tsmiEditDelete,
                 });
             commands.Add("Edit.FindElement", new ToolStripItem[] {
-                this.tsmiEditFileElement,
+                this.tsmiEditFindElement,
                 });
             commands.Add("Edit.Redo", new ToolStripItem[] {
                 this.tsmiEditRedo,
@@ -1347,7 +1347,7 @@ namespace ModelDesigner
         private System.Windows.Forms.ToolStripButton tsbEditRedo;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator12;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator13;
-        private System.Windows.Forms.ToolStripMenuItem tsmiEditFileElement;
+        private System.Windows.Forms.ToolStripMenuItem tsmiEditFindElement;
         private System.Windows.Forms.ToolStripContainer toolStripContainer1;
         private TD.SandDock.DockableWindow dwErrorList;
         private ModelDesigner.Tools.ErrorList errorList1;
@@ -1457,7 +1457,7 @@ namespace ModelDesigner
         this.toolStripSeparator11 = new System.Windows.Forms.ToolStripSeparator();
         this.tsmiEditSelectAll = new System.Windows.Forms.ToolStripMenuItem();
         this.toolStripSeparator13 = new System.Windows.Forms.ToolStripSeparator();
-        this.tsmiEditFileElement = new System.Windows.Forms.ToolStripMenuItem();
+        this.tsmiEditFindElement = new System.Windows.Forms.ToolStripMenuItem();
         this.tsmiView = new System.Windows.Forms.ToolStripMenuItem();
         this.tsmiViewModelView = new System.Windows.Forms.ToolStripMenuItem();
         this.tsmiViewPropertiesWindow = new System.Windows.Forms.ToolStripMenuItem();
@@ -1860,7 +1860,7 @@ namespace ModelDesigner
             this.toolStripSeparator11,
             this.tsmiEditSelectAll,
             this.toolStripSeparator13,
-            this.tsmiEditFileElement});
+            this.tsmiEditFindElement});
         this.tsmiEdit.Name = "tsmiEdit";
         this.tsmiEdit.Size = new System.Drawing.Size(37, 20);
         this.tsmiEdit.Text = "Edit";
@@ -1911,13 +1911,13 @@ namespace ModelDesigner
         this.toolStripSeparator13.Name = "toolStripSeparator13";
         this.toolStripSeparator13.Size = new System.Drawing.Size(181, 6);
         // 
-        // tsmiEditFileElement
+        // tsmiEditFindElement
         // 
-        this.tsmiEditFileElement.Image = ModelDesigner.Properties.Resources.FindElement;
-        this.tsmiEditFileElement.Name = "tsmiEditFileElement";
-        this.tsmiEditFileElement.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.F)));
-        this.tsmiEditFileElement.Size = new System.Drawing.Size(184, 22);
-        this.tsmiEditFileElement.Text = "&Find Element";
+        this.tsmiEditFindElement.Image = ModelDesigner.Properties.Resources.FindElement;
+        this.tsmiEditFindElement.Name = "tsmiEditFindElement";
+        this.tsmiEditFindElement.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.F)));
+        this.tsmiEditFindElement.Size = new System.Drawing.Size(184, 22);
+        this.tsmiEditFindElement.Text = "&Find Element";
         // 
         // tsmiView
         // 
