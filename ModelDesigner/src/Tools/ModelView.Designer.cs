@@ -115,7 +115,7 @@ namespace ModelDesigner.Tools
 			this.tsmiAddAssembly.Name = "tsmiAddAssembly";
 			this.tsmiAddAssembly.Size = new System.Drawing.Size(177, 22);
 			this.tsmiAddAssembly.Text = "Add Assembly...";
-			this.tsmiAddAssembly.Click += new System.EventHandler(this.tsmiAddAssembly_Click);
+			this.tsmiAddAssembly.Click += new System.EventHandler(this.tsmiAddElement_Click);
 			// 
 			// tsmiAddNamespace
 			// 
@@ -123,7 +123,7 @@ namespace ModelDesigner.Tools
 			this.tsmiAddNamespace.Name = "tsmiAddNamespace";
 			this.tsmiAddNamespace.Size = new System.Drawing.Size(177, 22);
 			this.tsmiAddNamespace.Text = "Add Namespace";
-			this.tsmiAddNamespace.Click += new System.EventHandler(this.tsmiAddAssembly_Click);
+			this.tsmiAddNamespace.Click += new System.EventHandler(this.tsmiAddElement_Click);
 			// 
 			// tsmiAddClass
 			// 
@@ -131,7 +131,7 @@ namespace ModelDesigner.Tools
 			this.tsmiAddClass.Name = "tsmiAddClass";
 			this.tsmiAddClass.Size = new System.Drawing.Size(177, 22);
 			this.tsmiAddClass.Text = "Add Class";
-			this.tsmiAddClass.Click += new System.EventHandler(this.tsmiAddAssembly_Click);
+			this.tsmiAddClass.Click += new System.EventHandler(this.tsmiAddElement_Click);
 			// 
 			// tsmiAddProperty
 			// 
@@ -139,7 +139,7 @@ namespace ModelDesigner.Tools
 			this.tsmiAddProperty.Name = "tsmiAddProperty";
 			this.tsmiAddProperty.Size = new System.Drawing.Size(177, 22);
 			this.tsmiAddProperty.Text = "Add Property";
-			this.tsmiAddProperty.Click += new System.EventHandler(this.tsmiAddAssembly_Click);
+			this.tsmiAddProperty.Click += new System.EventHandler(this.tsmiAddElement_Click);
 			// 
 			// tsmiAddComment
 			// 
@@ -147,7 +147,7 @@ namespace ModelDesigner.Tools
 			this.tsmiAddComment.Name = "tsmiAddComment";
 			this.tsmiAddComment.Size = new System.Drawing.Size(177, 22);
 			this.tsmiAddComment.Text = "Add Comment";
-			this.tsmiAddComment.Click += new System.EventHandler(this.tsmiAddAssembly_Click);
+			this.tsmiAddComment.Click += new System.EventHandler(this.tsmiAddElement_Click);
 			// 
 			// toolStripSeparator2
 			// 

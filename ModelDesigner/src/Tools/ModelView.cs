@@ -235,15 +235,15 @@ namespace ModelDesigner.Tools
             if (!CanPopulate(e.Element))
                 return;
 
-            TreeNode parentNode = null;
+            TreeNode node = null;
             tvModelView.BeginUpdate();
             try
             {
-                parentNode = PopulateElement(e.Element);
+                node = PopulateElement(e.Element);
                 // A top-level element has no parent node in the map, so it is hung under the model
                 // root, which Populate always places at Nodes[0].
                 if (e.Element.Parent == null)
-                    tvModelView.Nodes[0].Nodes.Add(parentNode);
+                    tvModelView.Nodes[0].Nodes.Add(node);
             }
             finally
             {
@@ -431,9 +431,8 @@ namespace ModelDesigner.Tools
                 modelNode.Tag = IDE.Model;
                 tvModelView.Nodes.Add(modelNode);
                 UpdateModelNodeAppearance();
-                foreach (ModelElement ae in IDE.Model.GetElements(typeof(AssemblyElement)))
+                foreach (AssemblyElement assembly in IDE.Model.GetElements(typeof(AssemblyElement)))
                 {
-                    AssemblyElement assembly = (AssemblyElement)ae;
                     TreeNode assemblyNode = PopulateElement(assembly);
                     if (assemblyNode == null)
                         return;
@@ -643,7 +642,7 @@ namespace ModelDesigner.Tools
 
         #region Event Handlers
 
-        void tsmiAddAssembly_Click(object sender, EventArgs e)
+        void tsmiAddElement_Click(object sender, EventArgs e)
         {
             if (sender == tsmiAddAssembly)
             {
@@ -812,7 +811,7 @@ namespace ModelDesigner.Tools
 
         void tsmiViewClassDiagram_Click(object sender, EventArgs e)
         {
-            IDE.DocumentManager.OpenDocument((Diagram)(SelectedElement as NamespaceElement).ClassDiagram);
+            IDE.DocumentManager.OpenDocument((SelectedElement as NamespaceElement).ClassDiagram);
         }
 
         void tvModelView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
