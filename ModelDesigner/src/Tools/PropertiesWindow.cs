@@ -91,9 +91,9 @@ namespace ModelDesigner.Tools
                     object selected = propertyGrid1.SelectedObject;
                     if (client != null)
                     {
-                        foreach (object o in (object[])client.GetObjectList())
+                        foreach (object item in client.GetObjectList())
                         {
-                            comboSelector.Items.Add(o);
+                            comboSelector.Items.Add(item);
                         }
                     }
                     else
@@ -187,7 +187,7 @@ namespace ModelDesigner.Tools
                 // The kind starts 5 px past the measured width of the bold name; for example, a 60
                 // px title puts the kind at Left + 65.
                 string title = client.GetObjectName(item);
-                string name = client.GetObjectKind(item);
+                string kind = client.GetObjectKind(item);
                 // The bold variant is built once from the combo's font and reused on every later
                 // draw.
                 if (boldFont == null)
@@ -202,7 +202,7 @@ namespace ModelDesigner.Tools
                     e.Bounds.Top + 1);
                 Size size = e.Graphics.MeasureString(title, boldFont).ToSize();
                 e.Graphics.DrawString(
-                    name,
+                    kind,
                     e.Font,
                     textBrush,
                     e.Bounds.Left + 5 + size.Width,
