@@ -35,14 +35,14 @@ namespace ModelDesigner
             // sequence walks.
             List<IDEDocument> documents = new List<IDEDocument>(Documents);
             
-            foreach (IDEDocument d in documents)
+            foreach (IDEDocument document in documents)
             {
-                DiagramDocument diagram = d as DiagramDocument;
+                DiagramDocument diagramDocument = document as DiagramDocument;
                 // Only diagram tabs whose diagram belongs to the removed element close. Other tabs
                 // stay open.
-                if (diagram != null && diagram.Diagram.Owner == e.Element)
+                if (diagramDocument != null && diagramDocument.Diagram.Owner == e.Element)
                 {
-                    this.Close(diagram);
+                    this.Close(diagramDocument);
                 }
             }
         }
@@ -63,13 +63,13 @@ namespace ModelDesigner
         {
             List<IDEDocument> documents = new List<IDEDocument>(Documents);
 
-            foreach (IDEDocument d in documents)
+            foreach (IDEDocument document in documents)
             {
                 // Only documents bound to a model close with the model file. Documents without a
                 // model stay open.
-                if (d.Model != null)
+                if (document.Model != null)
                 {
-                    this.Close(d);
+                    this.Close(document);
                 }
             }
         }
