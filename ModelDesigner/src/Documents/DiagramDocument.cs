@@ -406,13 +406,13 @@ namespace ModelDesigner.Documents
 			// A single selection passes the element so the confirmation and undo text can name it;
 			// several selections pass null, and the text gives only the count, e.g. "Delete 3
 			// Elements".
-			ModelElement e = elements.Length == 1 ? elements[0] : null;
-			if (Dialogs.ConfirmElementDeletion(e))
+			ModelElement element = elements.Length == 1 ? elements[0] : null;
+			if (Dialogs.ConfirmElementDeletion(element))
 			{
 				// what is the description?
 				string description;
-				if (e != null)
-					description = string.Format("Delete '{0}'", e.DisplayName);
+				if (element != null)
+					description = string.Format("Delete '{0}'", element.DisplayName);
 				else
 					description = string.Format("Delete {0} Elements", elements.Length);
 
@@ -426,8 +426,8 @@ namespace ModelDesigner.Documents
 				try
 				{
 					// delete each item
-					foreach (ModelElement de in elements)
-						de.Delete();
+					foreach (ModelElement selected in elements)
+						selected.Delete();
 				}
 				finally
 				{
