@@ -55,8 +55,8 @@ namespace ModelDesigner {
             // instead of getting back an assembly the model already holds.
             dialog.FileOk += new CancelEventHandler(
                 delegate(object sender, CancelEventArgs e) {
-                    OpenFileDialog d = (sender as OpenFileDialog);
-                    if (model.FindAssembly(d.FileName) != null) {
+                    OpenFileDialog fileDialog = (sender as OpenFileDialog);
+                    if (model.FindAssembly(fileDialog.FileName) != null) {
                         ShowInformation("The selected assembly is already added.");
                         e.Cancel = true;
                     }

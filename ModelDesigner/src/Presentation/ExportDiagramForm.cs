@@ -100,8 +100,8 @@ namespace ModelDesigner.Presentation {
             }
 
             foreach (ModelElement element in IDE.Model.GetElements(typeof (NamespaceElement))) {
-                NamespaceElement ne = (NamespaceElement) element;
-                this.diagrams.Add(ne.ClassDiagram);
+                NamespaceElement namespaceElement = (NamespaceElement) element;
+                this.diagrams.Add(namespaceElement.ClassDiagram);
             }
         }
 
@@ -115,8 +115,8 @@ namespace ModelDesigner.Presentation {
         /// </summary>
         private int Zoom {
             get {
-                string s = this.comboZoom.SelectedItem.ToString();
-                int value = int.Parse(s.Substring(0, s.Length - 1));
+                string item = this.comboZoom.SelectedItem.ToString();
+                int value = int.Parse(item.Substring(0, item.Length - 1));
                 return value;
             }
         }
