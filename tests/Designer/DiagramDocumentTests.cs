@@ -77,7 +77,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D11_D20_ClassDiagramOpensAsATab_AndTheOverviewFollowsIt()
+		public void ClassDiagramOpensAsATab_AndTheOverviewFollowsIt()
 		{
 			Open("Vehicle");
 			Assert.Same(ns.ClassDiagram, diagram);
@@ -97,7 +97,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D12_AddRenameAndDeleteFromView()
+		public void AddRenameAndDeleteFromView()
 		{
 			Open("Vehicle");
 			ide.Run("Diagram.AddClass");
@@ -127,7 +127,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D12_WithALinkSelected_CollapseExpandAndMoveTheNodes()
+		public void WithALinkSelected_CollapseExpandAndMoveTheNodes()
 		{
 			Open("Vehicle", "Car");
 			ide.Run("Diagram.Layout.DoLayout");
@@ -159,7 +159,7 @@ namespace ModelDesigner.Tests.Designer
 		[InlineData("Diagram.Layout.RerouteLinks", "Reroute Links")]
 		[InlineData("Diagram.OptimizeSize", "Optimize Size")]
 		[InlineData("Diagram.RerouteLink", "Reroute Link")]
-		public void D13_LayoutCommands_AreOneUndoStep(string command, string action)
+		public void LayoutCommands_AreOneUndoStep(string command, string action)
 		{
 			Open("Vehicle", "Car");
 			// Below Vehicle and wider, so that the link is one straight line to bend.
@@ -181,7 +181,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D14_Zoom()
+		public void Zoom()
 		{
 			Open("Vehicle");
 			ide.Run("Diagram.Zoom.ZoomIn");
@@ -196,7 +196,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D15_ExportAllDiagramsInTheModel()
+		public void ExportAllDiagramsInTheModel()
 		{
 			Open("Vehicle");
 			NamespaceElement other = IDE.Model.AddNewNamespace((AssemblyElement)ns.Parent);
@@ -224,7 +224,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D16_PageSetupAndPrint_DrawTheDiagramAtActualSize()
+		public void PageSetupAndPrint_DrawTheDiagramAtActualSize()
 		{
 			Open("Vehicle");
 			Assert.True(IDE.Commands["File.PageSetup"].Enabled);
@@ -250,7 +250,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D21_SelectOnModelView_AndOnDiagram()
+		public void SelectOnModelView_AndOnDiagram()
 		{
 			Open("Vehicle");
 			PropertyElement wheels = IDE.Model.AddNewProperty((ClassElement)ns.Elements.Find("Vehicle"));

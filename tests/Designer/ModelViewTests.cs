@@ -48,7 +48,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D6_AddAssembly_ReadsItsTypes_OrShowsAnError()
+		public void AddAssembly_ReadsItsTypes_OrShowsAnError()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle", "Car");
 			AssemblyElement good = (AssemblyElement)ns.Parent;
@@ -66,7 +66,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D7_Refresh_RereadsTheAssemblies()
+		public void Refresh_RereadsTheAssemblies()
 		{
 			IDE.Close();
 			ide.Click("tsmiFileNew");
@@ -84,7 +84,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D8_AddRenameAndExpand()
+		public void AddRenameAndExpand()
 		{
 			NamespaceElement ns = ide.NewModel();
 			view.Select(ns.Parent);
@@ -110,7 +110,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D8_RenameToAnInvalidName_ShowsTheErrorAndTheNodeKeepsTheName()
+		public void RenameToAnInvalidName_ShowsTheErrorAndTheNodeKeepsTheName()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle");
 			view.Select(ns.Elements.Find("Vehicle"));
@@ -121,7 +121,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D8_Delete_AsksFirst()
+		public void Delete_AsksFirst()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle");
 			ModelElement vehicle = ns.Elements.Find("Vehicle");
@@ -135,7 +135,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D8_DragToAnotherParent()
+		public void DragToAnotherParent()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle");
 			NamespaceElement other = IDE.Model.AddNewNamespace((AssemblyElement)ns.Parent);
@@ -155,7 +155,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D9_D10_ErrorList_ListsFiltersAndGoesToTheElement()
+		public void ErrorList_ListsFiltersAndGoesToTheElement()
 		{
 			NamespaceElement ns = ide.NewModel("Nowhere");
 			ClassElement nowhere = (ClassElement)ns.Elements.Find("Nowhere");
@@ -179,7 +179,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D17_UndoAndRedo_NameTheAction()
+		public void UndoAndRedo_NameTheAction()
 		{
 			NamespaceElement ns = ide.NewModel();
 			view.Select(ns);
@@ -200,7 +200,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D18_PropertiesWindow_EditsTheSelection()
+		public void PropertiesWindow_EditsTheSelection()
 		{
 			NamespaceElement ns = ide.NewModel();
 			CommentElement comment = IDE.Model.AddNewComment(ns);
@@ -227,7 +227,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D19_FindElement_ListsMatchesAndSelectsOne()
+		public void FindElement_ListsMatchesAndSelectsOne()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle", "Car");
 			ide.Run("Edit.FindElement");

@@ -73,7 +73,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D1_New()
+		public void New()
 		{
 			IDE.Close();
 			ide.Idle();
@@ -86,7 +86,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D3_D2_SaveThenOpenFromTheFirstArgument_WithItsDiagrams()
+		public void SaveThenOpenFromTheFirstArgument_WithItsDiagrams()
 		{
 			NamespaceElement ns = ide.NewModel("Vehicle");
 			IDE.DocumentManager.OpenDocument(ns.ClassDiagram);
@@ -112,7 +112,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D4_Close_AsksToSaveChanges()
+		public void Close_AsksToSaveChanges()
 		{
 			ide.NewModel("Vehicle");
 			DesignerFixture.Modal(() => ide.Click("tsmiFileClose"), DialogResult.Cancel);
@@ -136,7 +136,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D5_RecentFiles_OpenOne_OrOfferToRemoveAMissingOne()
+		public void RecentFiles_OpenOne_OrOfferToRemoveAMissingOne()
 		{
 			ide.NewModel("Vehicle");
 			string file = Path.Combine(ide.Dir, "Recent.kvtmodel");
@@ -157,7 +157,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D22_WindowCommands()
+		public void WindowCommands()
 		{
 			ide.NewModel();
 			DockableWindow view = ide.Get<DockableWindow>("dwModelView");
@@ -185,7 +185,7 @@ namespace ModelDesigner.Tests.Designer
 		}
 
 		[Fact]
-		public void D23_About()
+		public void About()
 		{
 			DesignerFixture.Modal(() => ide.Run("Help.About"), box => {
 				Assert.IsType<AboutForm>(box);
