@@ -60,19 +60,19 @@ namespace ModelDesigner.Rendering
 
         public override Color ToolStripGradientBegin
         {
-            get { return Color.FromArgb(250, 249, 245); }
+            get { return gradientBegin; }
         }
 
         public override Color ToolStripGradientEnd
         {
             // The toolbar gradient runs from near white through the middle tone to this darker
             // olive end.
-            get { return Color.FromArgb(192, 192, 168); }
+            get { return gradientEnd; }
         }
 
         public override Color ToolStripGradientMiddle
         {
-            get { return Color.FromArgb(235, 231, 224); }
+            get { return gradientMiddle; }
         }
 
         public override Color ToolStripPanelGradientBegin
