@@ -158,21 +158,21 @@ namespace ModelDesigner
         {
             get
             {
-                foreach (TabbedDocument d in this.TabbedDocuments)
+                foreach (TabbedDocument tab in this.TabbedDocuments)
                 {
-                    IDEDocument doc = d.Tag as IDEDocument;
+                    IDEDocument document = tab.Tag as IDEDocument;
                     // A tab whose Tag is not an IDEDocument yields null here.
-                    yield return doc;
+                    yield return document;
                 }
             }
         }
 
         internal IDEDocument Find(Guid guid)
         {
-            TabbedDocument doc = this.FindTabbedDocument(guid);
-            if (doc != null)
+            TabbedDocument tab = this.FindTabbedDocument(guid);
+            if (tab != null)
             {
-                return doc.Tag as IDEDocument;
+                return tab.Tag as IDEDocument;
             }
             return null;
         }
@@ -185,11 +185,11 @@ namespace ModelDesigner
 
         internal TabbedDocument FindTabbedDocument(IDEDocument document)
         {
-            foreach (TabbedDocument doc in this.TabbedDocuments)
+            foreach (TabbedDocument tab in this.TabbedDocuments)
             {
-                if (doc.Tag == document)
+                if (tab.Tag == document)
                 {
-                    return doc;
+                    return tab;
                 }
             }
             return null;
@@ -278,13 +278,13 @@ namespace ModelDesigner
             get
             {
                 // Only TabbedDocument controls are yielded, so docked tool windows are skipped.
-                DockControl[] documents = dockingManager.GetDockControls();
-                foreach (DockControl control in documents)
+                DockControl[] controls = dockingManager.GetDockControls();
+                foreach (DockControl control in controls)
                 {
-                    TabbedDocument doc = control as TabbedDocument;
-                    if (doc != null)
+                    TabbedDocument tab = control as TabbedDocument;
+                    if (tab != null)
                     {
-                        yield return doc;
+                        yield return tab;
                     }
                 }
             }
