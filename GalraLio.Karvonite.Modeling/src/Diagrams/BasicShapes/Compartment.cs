@@ -287,7 +287,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 			}
 		}
 
-		internal void Toogle()
+		internal void Toggle()
 		{
 			// Toggling redraws the whole diagram; Collapse and Expand only change the flag and do
 			// not redraw.

@@ -729,7 +729,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
             }
         }
 
-        public void Toogle()
+        public void Toggle()
         {
             if (!this.IsExpanded)
             {

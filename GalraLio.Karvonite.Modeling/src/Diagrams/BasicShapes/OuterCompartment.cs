@@ -53,7 +53,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes {
     /// <summary>
     /// Flips the expanded state through Collapse or Expand.
     /// </summary>
-    internal void Toogle() {
+    internal void Toggle() {
       if(IsExpanded)
         Collapse();
       else

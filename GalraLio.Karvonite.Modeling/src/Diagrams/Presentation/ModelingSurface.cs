@@ -635,7 +635,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                 try
                 {
                     this.Diagram.SelectShape(shape);
-                    shape.Toogle();
+                    shape.Toggle();
                     return true;
                 }
                 finally
@@ -658,7 +658,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                     this.Diagram.Model.UndoEngine.BeginUndoScope(message);
                     try
                     {
-                        compartmentizedShape.OuterCompartment.Toogle();
+                        compartmentizedShape.OuterCompartment.Toggle();
                         return true;
                     }
                     finally
@@ -677,7 +677,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                     try
                     {
                         this.Diagram.SelectShape(shape);
-                        compartment.Toogle();
+                        compartment.Toggle();
                         return true;
                     }
                     finally
