@@ -344,7 +344,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			{
 				// MultiSelect is forced on so that each restored id adds to the selection instead
 				// of replacing it, then put back to its earlier value.
-				bool ok = MultiSelect;
+				bool multiSelect = MultiSelect;
 				try
 				{
 					MultiSelect = true;
@@ -359,7 +359,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 				}
 				finally
 				{
-					MultiSelect = ok;
+					MultiSelect = multiSelect;
 				}
 			}
 		}
@@ -870,18 +870,18 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			// Remainder keeps the sign of value, so for a negative value it is zero or negative
 			// and never above 5; such values always round toward positive infinity. Example: -7
 			// gives -7 - (-7 % 12) = -7 - (-7) = 0.
-			decimal remainder0 = decimal.Remainder((decimal)value, (decimal)GridSize);
-			if (remainder0 == 0)
+			decimal remainder = decimal.Remainder((decimal)value, (decimal)GridSize);
+			if (remainder == 0)
 			{
 				return value;
 			}
 			// With a grid of 12, a remainder of 6 or more snaps up and 1 to 5 snaps down. Example:
 			// 30 has remainder 6 and becomes 36; 29 has remainder 5 and becomes 24.
-			if (remainder0 > 5)
+			if (remainder > 5)
 			{
-				return Convert.ToInt32(value + (GridSize - remainder0));
+				return Convert.ToInt32(value + (GridSize - remainder));
 			}
-			return Convert.ToInt32(value - remainder0);
+			return Convert.ToInt32(value - remainder);
 		}
 
 		internal static Point GetAlignedPoint(Point point)
@@ -1629,33 +1629,33 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 				{
 					return;
 				}
-				CompartmentItem[] elements = nodeShape.Container.GetAllItems();
-				if (elements.Length == 0)
+				CompartmentItem[] items = nodeShape.Container.GetAllItems();
+				if (items.Length == 0)
 				{
 					return;
 				}
 				if (e.KeyCode == Keys.Home)
 				{
-					element = elements[0].Element;
+					element = items[0].Element;
 				}
 				else if (e.KeyCode == Keys.End)
 				{
-					element = elements[elements.Length - 1].Element;
+					element = items[items.Length - 1].Element;
 				}
 				else if (e.KeyCode == Keys.Down || e.KeyCode == Keys.Up)
 				{
 					int i = 0;
-					foreach (CompartmentItem item in elements)
+					foreach (CompartmentItem item in items)
 					{
 						if (item.Element == element)
 						{
-							if (e.KeyCode == Keys.Down && i < elements.Length - 1)
+							if (e.KeyCode == Keys.Down && i < items.Length - 1)
 							{
-								element = elements[i + 1].Element;
+								element = items[i + 1].Element;
 							}
 							else if (e.KeyCode == Keys.Up && i > 0)
 							{
-								element = elements[i - 1].Element;
+								element = items[i - 1].Element;
 							}
 							break;
 						}

@@ -14,11 +14,11 @@ namespace GalraLio.Karvonite.Modeling.Diagrams {
     /// <summary>
     /// Holds a working copy of the link's points, which is written back only by Apply.
     /// </summary>
-    internal RubberBand(LinkShape line) {
-      if(line == null)
+    internal RubberBand(LinkShape link) {
+      if(link == null)
         throw new ArgumentNullException("link");
-      link = line;
-      points = line.Points.Clone() as Point[];
+      this.link = link;
+      points = link.Points.Clone() as Point[];
       pen = new Pen(Color.Gray);
       pen.DashStyle = DashStyle.Custom;
       pen.DashPattern = new float[] { 12f, 4f };

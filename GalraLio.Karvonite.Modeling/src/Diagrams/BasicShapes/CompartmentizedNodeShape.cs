@@ -208,10 +208,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes {
 
                  // The width needed is the name width plus the sign, its 2 pixel gap and both
                  // margins; for example, a 40 pixel name gives 40 + 2 + 8 + 5 + 10 = 65.
-                 int optimalHeight = textSize.Width + 2 + signSize + containerLeftMargin + nameRightMargin;
+                 int width = textSize.Width + 2 + signSize + containerLeftMargin + nameRightMargin;
                  // The optimal width only ever grows while drawing, so the widest line seen so far
                  // wins.
-                 if (OptimalWidth < optimalHeight) SetOptimalWidth(optimalHeight);
+                 if (OptimalWidth < width) SetOptimalWidth(width);
             }
             finally {
                 graphics.EndContainer(container);
@@ -546,15 +546,15 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes {
         /// Gets the optimal height, which is equals to the header height plus all compartments height
         /// </summary>
         protected override int GetOptimalHeight() {
-            int h, height = 0;
+            int count, height = 0;
             if (IsExpanded) {
                 height = HeaderHeight;
                 foreach (Compartment compartment in Container.Compartments) {
-                    h = compartment.ElementCount;
-                    if (h > 0) {
+                    count = compartment.ElementCount;
+                    if (count > 0) {
                         height += itemHeight;
-                        if (h > 0 && compartment.IsExpanded) {
-                            height += h * itemHeight;
+                        if (count > 0 && compartment.IsExpanded) {
+                            height += count * itemHeight;
                         }
                     }
                 }

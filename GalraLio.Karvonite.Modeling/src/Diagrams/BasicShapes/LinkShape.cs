@@ -238,14 +238,14 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 		/// <returns></returns>
 		internal override ResizeHandle[] GetResizeHandles()
 		{
-			ResizeHandle[] theHandles = new ResizeHandle[points.Length];
+			ResizeHandle[] handles = new ResizeHandle[points.Length];
 			int i = 0;
 			foreach (Point point in Points)
 			{
-				theHandles[i] = new ResizeHandle(this, point.X, point.Y, i, Cursors.SizeAll, visible: true);
+				handles[i] = new ResizeHandle(this, point.X, point.Y, i, Cursors.SizeAll, visible: true);
 				i++;
 			}
-			return theHandles;
+			return handles;
 		}
 
 		protected Point GetSourceTextPos(Size textSize)
@@ -596,9 +596,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 				if (Geometry.GetIntersectionPoint(points[i], points[i - 1], points[EndIndex], SourceNode.Bounds, out intersection))
 				{
 					points[i - 1] = ShapeMath.GetAttachablePoint(intersection, SourceNode.Bounds);
-					Point[] origPoints = new Point[j];
-					Array.Copy(points, i - 1, origPoints, 0, j);
-					points = origPoints;
+					Point[] trimmedPoints = new Point[j];
+					Array.Copy(points, i - 1, trimmedPoints, 0, j);
+					points = trimmedPoints;
 					break;
 				}
 			}
@@ -611,9 +611,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 				if (Geometry.GetIntersectionPoint(points[i], points[i + 1], points[0], TargetNode.Bounds, out intersection))
 				{
 					points[i + 1] = ShapeMath.GetAttachablePoint(intersection, TargetNode.Bounds);
-					Point[] origPoints = new Point[j];
-					Array.Copy(points, 0, origPoints, 0, j);
-					points = origPoints;
+					Point[] trimmedPoints = new Point[j];
+					Array.Copy(points, 0, trimmedPoints, 0, j);
+					points = trimmedPoints;
 					break;
 				}
 			}
@@ -675,10 +675,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 		protected Point[] Route90()
 		{
 			SourceNode.GetMiddlePoints();
-			Point[] tr = TargetNode.GetMiddlePoints();
+			Point[] targetPoints = TargetNode.GetMiddlePoints();
 			// Picks a start side (1 or 3) facing the target and a target side (0 or 2) by vertical
 			// order, so the path can make a single right-angle turn.
-			int direction1 = (SourceNode.Left < tr[0].X) ? 1 : 3;
+			int direction1 = (SourceNode.Left < targetPoints[0].X) ? 1 : 3;
 			int direction2 = (SourceNode.Top < TargetNode.Bottom) ? 0 : 2;
 			Point point1 = SourceNode.FindEmptyPoint(direction1, (direction2 == 0) ? 1 : (-1), GridSize);
 			Point point2 = TargetNode.FindEmptyPoint(direction2, (direction2 == 0 && direction1 == 1) ? (-1) : 1, GridSize);
@@ -694,7 +694,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 		{
 			Point[] sp = sourceNode.GetMiddlePoints();
 			Point[] tp = targetNode.GetMiddlePoints();
-			Point[] result2 = new Point[2];
+			Point[] nearest = new Point[2];
 			double minimum = double.MaxValue;
 			for (int i = 0; i < sp.Length; i++)
 			{
@@ -703,14 +703,14 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 					double distance = Geometry.MeasureDistance(sp[i], tp[j]);
 					if (distance < minimum)
 					{
-						result2[0] = sp[i];
-						result2[1] = tp[j];
+						nearest[0] = sp[i];
+						nearest[1] = tp[j];
 						minimum = distance;
 					}
 				}
 			}
-			Point p1 = result2[0];
-			Point p2 = result2[1];
+			Point p1 = nearest[0];
+			Point p2 = nearest[1];
 			int left = p1.X;
 			int top = p1.Y;
 			// If the target point lies within the source's horizontal span, the start shifts to
@@ -733,7 +733,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 				}
 			}
 			p1 = new Point(left, top);
-			p2 = result2[1];
+			p2 = nearest[1];
 			return new Point[2] { p1, p2 };
 		}
 
@@ -770,13 +770,13 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 			int top = sourceNode.Top;
 			// Self links form a loop around the top-left corner, two grid steps out. Example: grid
 			// 10, corner (100,50) gives (120,50),(120,30),(80,30),(80,70),(100,70).
-			int dc = Diagrams.Diagram.GridSize * 2;
+			int reach = Diagrams.Diagram.GridSize * 2;
 			points = new Point[5];
-			points[0] = new Point(left + dc, top);
-			points[1] = new Point(left + dc, top - dc);
-			points[2] = new Point(left - dc, top - dc);
-			points[3] = new Point(left - dc, top + dc);
-			points[4] = new Point(left, top + dc);
+			points[0] = new Point(left + reach, top);
+			points[1] = new Point(left + reach, top - reach);
+			points[2] = new Point(left - reach, top - reach);
+			points[3] = new Point(left - reach, top + reach);
+			points[4] = new Point(left, top + reach);
 		}
 
 		internal bool RouteUpdated => routeUpdated;
@@ -807,32 +807,32 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 			}
 		}
 
-		protected void SetPointsInternal(params Point[] linePoints)
+		protected void SetPointsInternal(params Point[] newPoints)
 		{
-			if (linePoints == null)
+			if (newPoints == null)
 			{
 				throw new ArgumentNullException("newPoints");
 			}
 			// Fewer than two points cannot form a segment, and EndIndex would equal StartIndex.
-			if (linePoints.Length < 2)
+			if (newPoints.Length < 2)
 			{
 				throw new ArgumentException("A link must have at least two points.", "newPoints");
 			}
-			points = new Point[linePoints.Length];
-			for (int i = 0; i < linePoints.Length; i++)
+			points = new Point[newPoints.Length];
+			for (int i = 0; i < newPoints.Length; i++)
 			{
 				// Only the ends are snapped onto their boxes; inner bends are taken as given.
 				if (i == StartIndex)
 				{
-					points[i] = ShapeMath.GetAttachablePoint(linePoints[i], SourceNode.Bounds);
+					points[i] = ShapeMath.GetAttachablePoint(newPoints[i], SourceNode.Bounds);
 				}
 				else if (i == EndIndex)
 				{
-					points[i] = ShapeMath.GetAttachablePoint(linePoints[i], TargetNode.Bounds);
+					points[i] = ShapeMath.GetAttachablePoint(newPoints[i], TargetNode.Bounds);
 				}
 				else
 				{
-					points[i] = linePoints[i];
+					points[i] = newPoints[i];
 				}
 			}
 		}

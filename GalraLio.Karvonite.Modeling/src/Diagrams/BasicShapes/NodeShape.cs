@@ -144,13 +144,13 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 
             // The side search makes at most half the height in steps and, as on the top and
             // bottom edges, stops at the node's corners.
-            int hh = this.Height / 2;
-            int m = (side == 3) ? this.Left : this.Right;
+            int halfHeight = this.Height / 2;
+            int sideX = (side == 3) ? this.Left : this.Right;
             y = this.Top + this.Height / 2;
 
-            for (int i = 0; i < hh && y > this.Top && y < this.Bottom; i++)
+            for (int i = 0; i < halfHeight && y > this.Top && y < this.Bottom; i++)
             {
-                pt = new Point(m, y);
+                pt = new Point(sideX, y);
 
                 if (!this.IsPointUsed(pt))
                 {
@@ -161,7 +161,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
             }
 
             // This corner is reached only when every point that was tried is taken.
-            return new Point(m, (movement > 0) ? this.Top : this.Bottom);
+            return new Point(sideX, (movement > 0) ? this.Top : this.Bottom);
         }
 
         internal Point GetAttachablePoint(Point origin)

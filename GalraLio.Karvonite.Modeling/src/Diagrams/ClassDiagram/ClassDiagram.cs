@@ -193,23 +193,23 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram
 			Int32 maxWidth = left;
 
 			Int32 maxHeight;
-			Int32 mHeight = 0;
+			Int32 deepestBottom = 0;
 
 			foreach(ClassShapeLayoutNode tree in nodes)
 			{
-				// Every tree starts at the same top; mHeight keeps the deepest tree so the columns
+				// Every tree starts at the same top; deepestBottom keeps the deepest tree so the columns
 				// beside them wrap at that height.
 				maxHeight = top;
 
 				ProcessNode(tree, 0, ref maxWidth, ref maxHeight, horzSpace, vertSpace);
 
-				if(maxHeight > mHeight)
+				if(maxHeight > deepestBottom)
 				{
-					mHeight = maxHeight;
+					deepestBottom = maxHeight;
 				}
 			}
 
-			LayoutNonClassShapes(maxWidth, top, mHeight, horzSpace, vertSpace);
+			LayoutNonClassShapes(maxWidth, top, deepestBottom, horzSpace, vertSpace);
 
 			RerouteLinks();
 		}

@@ -115,10 +115,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram {
         /// Returns the text brush for the specified element
         /// </summary>
         protected override Brush GetCompartmentItemBrush(ModelElement element) {
-            PropertyElement lblElement = element as PropertyElement;
-            if (lblElement != null && lblElement.MappedProperty != null) {
-                if (lblElement.MappedProperty.PropertyType.IsEnum) return Brushes.SlateBlue;
-                if (lblElement.MappedProperty.PropertyType.IsCollection) return Brushes.Sienna;
+            PropertyElement property = element as PropertyElement;
+            if (property != null && property.MappedProperty != null) {
+                if (property.MappedProperty.PropertyType.IsEnum) return Brushes.SlateBlue;
+                if (property.MappedProperty.PropertyType.IsCollection) return Brushes.Sienna;
             }
             return base.GetCompartmentItemBrush(element);
         }
@@ -128,12 +128,12 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram {
         /// </summary>
         protected override string GetCompartmentItemText(ModelElement element) {
             ClassDiagram diagram = Diagram as ClassDiagram;
-            PropertyElement lblElement = element as PropertyElement;
-            if (lblElement != null) {
-                if (lblElement.MappedProperty == null) return lblElement.Name;
+            PropertyElement property = element as PropertyElement;
+            if (property != null) {
+                if (property.MappedProperty == null) return property.Name;
                 // Mapped properties are named through the model's display manager, using the
                 // diagram's member format.
-                return lblElement.Model.DisplayManager.GetDisplayName(diagram.MembersFormat, lblElement.MappedProperty);
+                return property.Model.DisplayManager.GetDisplayName(diagram.MembersFormat, property.MappedProperty);
             }
 
             return base.GetCompartmentItemText(element);
@@ -252,10 +252,9 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram {
                 graphics.FillEllipse(Diagram.GridBackgroundSet.Brush, circleRect);
                 graphics.DrawEllipse(lollipopPen, circleRect);
 
-                // This value is an x coordinate: the circle's horizontal centre, from which the
-                // stem is drawn down to the shape edge.
-                int baseY = circleRect.Left + 5;
-                graphics.DrawLine(lollipopPen, baseY, circleRect.Bottom, baseY, first.Y);
+                // The stem is drawn from the circle's horizontal centre down to the shape edge.
+                int stemX = circleRect.Left + 5;
+                graphics.DrawLine(lollipopPen, stemX, circleRect.Bottom, stemX, first.Y);
                 // The bounds span the circle column and the full height of the list; hit testing
                 // on the expand symbol uses them.
                 lollipop.Bounds = new Rectangle(circleRect.X, circleRect.Y, lollipopSize, lineHeight);
