@@ -870,7 +870,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 			// Remainder keeps the sign of value, so for a negative value it is zero or negative
 			// and never above 5; such values always round toward positive infinity. Example: -7
 			// gives -7 - (-7 % 12) = -7 - (-7) = 0.
-			decimal remainder = decimal.Remainder((decimal)value, (decimal)GridSize);
+			decimal remainder = decimal.Remainder(value, GridSize);
 			if (remainder == 0)
 			{
 				return value;

@@ -14,7 +14,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams {
     }
 
     private static bool Equals(double a, double b) {
-      return Equals(a, b, (double)0.00001);
+      return Equals(a, b, 0.00001);
     }
 
     /// <summary>
@@ -59,14 +59,14 @@ namespace GalraLio.Karvonite.Modeling.Diagrams {
       Point d, out Point pt) {
       pt = Point.Empty;
       double x, y;
-      double p1x = (double)a.X;
-      double p1y = (double)a.Y;
-      double p2x = (double)b.X;
-      double p2y = (double)b.Y;
-      double p3x = (double)c.X;
-      double p3y = (double)c.Y;
-      double p4x = (double)d.X;
-      double p4y = (double)d.Y;
+      double p1x = a.X;
+      double p1y = a.Y;
+      double p2x = b.X;
+      double p2y = b.Y;
+      double p3x = c.X;
+      double p3y = c.Y;
+      double p4x = d.X;
+      double p4y = d.Y;
       // A vertical segment gets slope 1e10 in place of a division by zero.
       double m1 = Equals(p1x, p2x, 0.00001) ? 10000000000.0 : (p1y - p2y) / (p1x - p2x);
       double m2 = Equals(p3x, p4x, 0.00001) ? 10000000000.0 : (p3y - p4y) / (p3x - p4x);

@@ -103,7 +103,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 		{
 			// Reference comparison: only this shape's own element gets edit bounds. Any other
 			// element gets an empty rectangle.
-			return (object)Element == (object)element ? editBounds : Rectangle.Empty;
+			return Element == element ? editBounds : Rectangle.Empty;
 		}
 
 		public override string Text

@@ -847,8 +847,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 
         internal Point[] GetMiddlePoints()
         {
-            Point[] points = ShapeMath.GetMiddlePoints(Bounds);
-            return points;
+            return ShapeMath.GetMiddlePoints(Bounds);
         }
 
         protected virtual int GetOptimalHeight()
@@ -860,9 +859,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
         {
             Rectangle rectangle = this.FocusBounds;
 
-            // Integer division already truncates, so Convert.ToInt32 does not change the value.
-            int verticalMiddle = Convert.ToInt32(rectangle.Height / 2);
-            int horizontalMiddle = Convert.ToInt32(rectangle.Width / 2);
+            int verticalMiddle = rectangle.Height / 2;
+            int horizontalMiddle = rectangle.Width / 2;
 
             ResizeHandle[] resizeHandles;
 

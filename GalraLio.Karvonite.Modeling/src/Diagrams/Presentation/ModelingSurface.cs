@@ -1515,7 +1515,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
         {
             // Enter and Escape are marked handled so the text box itself does not process them.
             // Escape cancels on KeyUp.
-            if (e.KeyChar == '\r' || e.KeyChar == (char)27)
+            if (e.KeyChar == '\r' || e.KeyChar == (char)Keys.Escape)
             {
                 e.Handled = true;
             }
