@@ -459,8 +459,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		/// </summary>
 		internal static void ScaleArrow(AdjustableArrowCap arrow, float scale)
 		{
-			float height = scale * 100f;
-			arrow.Width = height * 5f / 100f;
+			float percent = scale * 100f;
+			arrow.Width = percent * 5f / 100f;
 			arrow.Height = arrow.Width;
 			if (arrow.Height > 9)
 				arrow.Height = 9;

@@ -27,34 +27,34 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 		{
 			service = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 			
-			ListBox lb = new ListBox();
+			ListBox listBox = new ListBox();
 
-			lb.BorderStyle = BorderStyle.None;
-			lb.Click += new EventHandler(ListBoxClick);
+			listBox.BorderStyle = BorderStyle.None;
+			listBox.Click += new EventHandler(ListBoxClick);
 
-			lb.Items.Add("400%");
-			lb.Items.Add("300%");
-			lb.Items.Add("200%");
-			lb.Items.Add("150%");
-			lb.Items.Add("125%");
-			lb.Items.Add("100%");
-			lb.Items.Add("75%");
-			lb.Items.Add("66%");
-			lb.Items.Add("50%");
-			lb.Items.Add("33%");
-			lb.Items.Add("25%");
-			lb.Items.Add("10%");
+			listBox.Items.Add("400%");
+			listBox.Items.Add("300%");
+			listBox.Items.Add("200%");
+			listBox.Items.Add("150%");
+			listBox.Items.Add("125%");
+			listBox.Items.Add("100%");
+			listBox.Items.Add("75%");
+			listBox.Items.Add("66%");
+			listBox.Items.Add("50%");
+			listBox.Items.Add("33%");
+			listBox.Items.Add("25%");
+			listBox.Items.Add("10%");
 
 			// A value that is not in the list gives IndexOf a result of -1, which leaves nothing
 			// selected.
-			lb.SelectedIndex = lb.Items.IndexOf(value.ToString() + "%");
+			listBox.SelectedIndex = listBox.Items.IndexOf(value.ToString() + "%");
 
 			// Blocks until the drop-down closes; clicking an item closes it through ListBoxClick.
-			service.DropDownControl(lb);
+			service.DropDownControl(listBox);
 
-			if(lb.SelectedIndex > -1)
+			if(listBox.SelectedIndex > -1)
 			{
-				String zoom = lb.SelectedItem.ToString();
+				String zoom = listBox.SelectedItem.ToString();
 				return Int32.Parse(zoom.Substring(0, zoom.Length - 1));
 			}
 

@@ -678,10 +678,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 			Point[] targetPoints = TargetNode.GetMiddlePoints();
 			// Picks a start side (1 or 3) facing the target and a target side (0 or 2) by vertical
 			// order, so the path can make a single right-angle turn.
-			int direction1 = (SourceNode.Left < targetPoints[0].X) ? 1 : 3;
-			int direction2 = (SourceNode.Top < TargetNode.Bottom) ? 0 : 2;
-			Point point1 = SourceNode.FindEmptyPoint(direction1, (direction2 == 0) ? 1 : (-1), GridSize);
-			Point point2 = TargetNode.FindEmptyPoint(direction2, (direction2 == 0 && direction1 == 1) ? (-1) : 1, GridSize);
+			int sourceSide = (SourceNode.Left < targetPoints[0].X) ? 1 : 3;
+			int targetSide = (SourceNode.Top < TargetNode.Bottom) ? 0 : 2;
+			Point point1 = SourceNode.FindEmptyPoint(sourceSide, (targetSide == 0) ? 1 : (-1), GridSize);
+			Point point2 = TargetNode.FindEmptyPoint(targetSide, (targetSide == 0 && sourceSide == 1) ? (-1) : 1, GridSize);
 			return Diagram.PathFinder.FindPath(this, point1, point2);
 		}
 
@@ -692,19 +692,19 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 
 		internal static Point[] RouteDirect(NodeShape sourceNode, NodeShape targetNode)
 		{
-			Point[] sp = sourceNode.GetMiddlePoints();
-			Point[] tp = targetNode.GetMiddlePoints();
+			Point[] sourcePoints = sourceNode.GetMiddlePoints();
+			Point[] targetPoints = targetNode.GetMiddlePoints();
 			Point[] nearest = new Point[2];
 			double minimum = double.MaxValue;
-			for (int i = 0; i < sp.Length; i++)
+			for (int i = 0; i < sourcePoints.Length; i++)
 			{
-				for (int j = 0; j < tp.Length; j++)
+				for (int j = 0; j < targetPoints.Length; j++)
 				{
-					double distance = Geometry.MeasureDistance(sp[i], tp[j]);
+					double distance = Geometry.MeasureDistance(sourcePoints[i], targetPoints[j]);
 					if (distance < minimum)
 					{
-						nearest[0] = sp[i];
-						nearest[1] = tp[j];
+						nearest[0] = sourcePoints[i];
+						nearest[1] = targetPoints[j];
 						minimum = distance;
 					}
 				}
@@ -756,10 +756,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 
 		protected Point[] RouteHorizontally()
 		{
-			Point[] sp = ShapeMath.GetHorizontalConnection(this, GridSize);
-			if (sp != null)
+			Point[] ends = ShapeMath.GetHorizontalConnection(this, GridSize);
+			if (ends != null)
 			{
-				return Diagram.PathFinder.FindPath(this, sp[0], sp[1], horizontal: false);
+				return Diagram.PathFinder.FindPath(this, ends[0], ends[1], horizontal: false);
 			}
 			return null;
 		}
@@ -783,10 +783,10 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.BasicShapes
 
 		protected Point[] RouteVertically()
 		{
-			Point[] sp = ShapeMath.GetVerticalConnection(this, GridSize);
-			if (sp != null)
+			Point[] ends = ShapeMath.GetVerticalConnection(this, GridSize);
+			if (ends != null)
 			{
-				return Diagram.PathFinder.FindPath(this, sp[0], sp[1], horizontal: true);
+				return Diagram.PathFinder.FindPath(this, ends[0], ends[1], horizontal: true);
 			}
 			return null;
 		}

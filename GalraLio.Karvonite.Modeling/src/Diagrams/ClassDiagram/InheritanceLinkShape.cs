@@ -29,11 +29,11 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram
 
             BeginDraw(graphics, scale);
 
-            GraphicsContainer container1 = graphics.BeginContainer();
+            GraphicsContainer outerContainer = graphics.BeginContainer();
 
             try
             {
-                GraphicsContainer container2 = graphics.BeginContainer();
+                GraphicsContainer innerContainer = graphics.BeginContainer();
 
                 try
                 {
@@ -49,12 +49,12 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.ClassDiagram
                 }
                 finally
                 {
-                    graphics.EndContainer(container2);
+                    graphics.EndContainer(innerContainer);
                 }
             }
             finally
             {
-                graphics.EndContainer(container1);
+                graphics.EndContainer(outerContainer);
 
                 // Runs in the finally so EndDraw stays paired with BeginDraw even if drawing
                 // throws. The CanDraw check returns before BeginDraw, so it never runs unpaired.
