@@ -1165,11 +1165,6 @@ namespace GalraLio.Karvonite.Modeling.Diagrams
 
 		public void ExpandSelectedShapes()
 		{
-			string description = "Expand Shape";
-			if (SelectedShapes.Count > 1)
-			{
-				description += "s";
-			}
 			foreach (NodeShape shape in SelectedNodeShapes)
 			{
 				shape.Expand();

@@ -48,7 +48,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
 
         private SolidBrush drawBrush = new SolidBrush(Color.FromArgb(70, Color.LightGray));
 
-        private GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape highlightedShape;
+        private Shape highlightedShape;
         private ResizeHandle resizeHandle;
         private State state;
         private bool controlKeyDown;
@@ -60,7 +60,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
         private Point mouseDownLocation;
         private int remainderX;
         private int remainderY;
-        private GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.DragDescriptor[] dragDescriptor;
+        private DragDescriptor[] dragDescriptor;
         private ModelElement dragElement;
         private bool dragStarted;
         private RubberBand rubberBand;
@@ -91,8 +91,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             get
             {
                 // Equals AutoScrollMinSize, the zoomed extent set in UpdateGridSize.
-                Size size = this.AutoScrollMinSize;
-                return new Size(size.Width, this.AutoScrollMinSize.Height);
+                return this.AutoScrollMinSize;
             }
         }
 
@@ -259,8 +258,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
         {
             // The scale applies only to the grid. Restoring the transform keeps the caller's
             // scroll translation for the diagram drawing that follows.
-            System.Drawing.Drawing2D.Matrix matrix = graphics.Transform;
-            System.Drawing.Drawing2D.GraphicsContainer container = graphics.BeginContainer();
+            Matrix matrix = graphics.Transform;
+            GraphicsContainer container = graphics.BeginContainer();
             try
             {
                 graphics.ScaleTransform(this.Diagram.ZoomScale, this.Diagram.ZoomScale);
@@ -275,8 +274,8 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                 if (this.Diagram.ZoomScale < 1f)
                 {
                     int percent = Convert.ToInt32(Math.Abs(this.Diagram.ZoomScale * 100f));
-                    width = Convert.ToInt32(width * 100 / percent);
-                    height = Convert.ToInt32(height * 100 / percent);
+                    width = width * 100 / percent;
+                    height = height * 100 / percent;
                 }
 
                 for (int y = 0; y < height; y += Diagram.GridSize)
@@ -341,7 +340,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                 return;
             }
 
-            GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape shape = diagram.SelectedShape;
+            Shape shape = diagram.SelectedShape;
 
             if (shape == null)
             {
@@ -483,7 +482,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
         /// </summary>
         /// <param name="point">The <see cref="System.Drawing.Point"/> representing
         /// the coordinates to test.</param>
-        public GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape GetShapeAt(Point point)
+        public Shape GetShapeAt(Point point)
         {
             return this.diagram.GetShapeAt(this.GetAbsolutePoint(point));
         }
@@ -1036,7 +1035,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
                 }
             }
 
-            GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape shape;
+            Shape shape;
 
             if (this.resizeHandle != null)
             {
@@ -1531,7 +1530,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             this.Reset();
 
             // lastX and lastY still hold the diagram point of the preceding press.
-            GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape shape = this.Diagram.GetShapeAt(this.lastX, this.lastY);
+            Shape shape = this.Diagram.GetShapeAt(this.lastX, this.lastY);
 
             if (shape == null)
             {
@@ -1617,7 +1616,7 @@ namespace GalraLio.Karvonite.Modeling.Diagrams.Presentation
             ModelElement element = this.diagram.SelectedElement;
             // When the selection has no shape of its own, the second argument asks FindShape with
             // true, as EnsureVisibleSelection does for the same case.
-            GalraLio.Karvonite.Modeling.Diagrams.BasicShapes.Shape shape = this.diagram.FindShape(element, this.diagram.SelectedShape == null);
+            Shape shape = this.diagram.FindShape(element, this.diagram.SelectedShape == null);
             if (shape != null && shape.AllowEdit)
             {
                 // The element is made visible and the surface repainted before BeginEditImpl reads
