@@ -129,7 +129,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K1_OpenModel_ReadsClassesOfEveryNamespace() {
+		public void OpenModel_ReadsClassesOfEveryNamespace() {
 			ObjectSpace space = new ObjectSpace(modelFile);
 			Assert.Equal(new[] { "Person", "Employee", "Note", "Order", "Line" }, space.Model.Classes.Select(c => c.Name));
 			Assert.Equal("Person", space.Model.Classes[1].BaseClass.Name);
@@ -140,14 +140,14 @@ namespace ModelDesigner.Tests.Karvonite {
 		[InlineData("false", "Person", "Name")]
 		[InlineData("true", "Nobody", "Name")]
 		[InlineData("true", "Person", "Height")]
-		public void K1_ModelError_RaisesModelException(string isValid, string typeName, string propertyName) {
+		public void ModelError_RaisesModelException(string isValid, string typeName, string propertyName) {
 			string classes = Classes1.Replace("Karvonite.Person,", "Karvonite." + typeName + ",").Replace("Name='Name'", "Name='" + propertyName + "'");
 			string path = WriteModel(isValid, classes, Classes2);
 			Assert.Throws<ModelException>(() => new ObjectSpace(path));
 		}
 
 		[Fact]
-		public void K2_CreateCheckAndDeleteLibrary() {
+		public void CreateCheckAndDeleteLibrary() {
 			ObjectSpace space = new ObjectSpace(modelFile, Path.Combine(dir, "other.kvtlibrary"));
 			Assert.False(space.ObjectLibraryExists());
 			space.CreateObjectLibrary();
@@ -161,7 +161,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K3_ActiveConnectsAndDisconnects() {
+		public void ActiveConnectsAndDisconnects() {
 			ObjectSpace space = Open();
 			Assert.True(space.Active);
 			Assert.Throws<InvalidOperationException>(() => space.ConnectionSettings = null);
@@ -172,7 +172,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K4_AddRegistersTheGraphAndSaveStoresIt() {
+		public void AddRegistersTheGraphAndSaveStoresIt() {
 			ObjectSpace space = Open();
 			Order order = AddSample(space);
 			Assert.True(space.HasChanges());
@@ -192,7 +192,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K4_ObjectReferredAfterAdd_IsRegisteredOnSave() {
+		public void ObjectReferredAfterAdd_IsRegisteredOnSave() {
 			ObjectSpace space = Open();
 			Order order = new Order();
 			space.Add(order);
@@ -203,7 +203,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K4_NullInACollection_IsStoredInItsPlace() {
+		public void NullInACollection_IsStoredInItsPlace() {
 			ObjectSpace space = Open();
 			Order order = new Order();
 			order.Lines.Add(new Line { Qty = 3 });
@@ -215,7 +215,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K5_NegativeNumbersLoadUnderACultureWithAnotherMinusSign() {
+		public void NegativeNumbersLoadUnderACultureWithAnotherMinusSign() {
 			ObjectSpace space = Open();
 			space.Add(new Person { Name = "Cy", Age = -3 });
 			space.SaveChanges();
@@ -232,7 +232,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K5_LoadAndQuery() {
+		public void LoadAndQuery() {
 			ObjectSpace space = Open();
 			Order order = AddSample(space);
 			space.SaveChanges();
@@ -255,7 +255,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K6_RemoveCascadesThroughPropagateRemove() {
+		public void RemoveCascadesThroughPropagateRemove() {
 			ObjectSpace space = Open();
 			Order order = AddSample(space);
 			space.SaveChanges();
@@ -275,7 +275,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K6_ObjectAddedAndRemovedBeforeSave_IsNeverStored() {
+		public void ObjectAddedAndRemovedBeforeSave_IsNeverStored() {
 			ObjectSpace space = Open();
 			Line line = new Line();
 			space.Add(line);
@@ -288,7 +288,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K7_NotifyingObjectsTrackTheirChanges() {
+		public void NotifyingObjectsTrackTheirChanges() {
 			ObjectSpace space = Open();
 			Note note = new Note { Text = "a" };
 			space.Add(note);
@@ -307,7 +307,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K8_ProgressIsReportedAndCancelStops() {
+		public void ProgressIsReportedAndCancelStops() {
 			ObjectSpace space = Open();
 			AddSample(space);
 			Progress cancelled = new Progress { CancelAt = 1 };
@@ -328,7 +328,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K8_LoadAfterRemoveAll_ReportsEverySlotItVisits() {
+		public void LoadAfterRemoveAll_ReportsEverySlotItVisits() {
 			ObjectSpace space = Open();
 			AddSample(space);
 			space.SaveChanges();
@@ -340,7 +340,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K9_AccessModes() {
+		public void AccessModes() {
 			ObjectSpace writer = Open();
 			AddSample(writer);
 			writer.SaveChanges();
@@ -367,7 +367,7 @@ namespace ModelDesigner.Tests.Karvonite {
 		}
 
 		[Fact]
-		public void K10_EventsAreRaised() {
+		public void EventsAreRaised() {
 			ObjectSpace space = new ObjectSpace(modelFile, libraryFile);
 			spaces.Add(space);
 			List<string> events = new List<string>();

@@ -114,7 +114,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D1_D3_BuildSaveAndReopen_GivesTheSameModel() {
+		public void BuildSaveAndReopen_GivesTheSameModel() {
 			Model model;
 			string file = SaveShop(out model);
 			Assert.Empty(model.Errors);
@@ -133,7 +133,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void K1_SavedModel_OpensInObjectSpace() {
+		public void SavedModel_OpensInObjectSpace() {
 			Model model;
 			string file = SaveShop(out model);
 			ObjectSpace space = new ObjectSpace(file, Path.Combine(dir, "shop.kvtlibrary"));
@@ -162,7 +162,7 @@ namespace ModelDesigner.Tests.Modeling {
 		[InlineData("Photo", "", 2050)]
 		[InlineData("Orders", "", 2050)]
 		[InlineData("Secret", "", 2060)]
-		public void D9_PropertyValidation(string propertyName, string field, int error) {
+		public void PropertyValidation(string propertyName, string field, int error) {
 			NamespaceElement ns;
 			Model model = NewModel(out ns, "Customer");
 			PropertyElement property = AddProperty(model, Class(ns, "Customer"), propertyName, field);
@@ -171,7 +171,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D9_PropertyOfTheBaseClass_IsAlreadyDeclared() {
+		public void PropertyOfTheBaseClass_IsAlreadyDeclared() {
 			NamespaceElement ns;
 			Model model = NewModel(out ns, "Customer", "VipCustomer");
 			ClassElement vip = Class(ns, "VipCustomer");
@@ -183,7 +183,7 @@ namespace ModelDesigner.Tests.Modeling {
 		[Theory]
 		[InlineData("Nowhere", 1010)]
 		[InlineData("Supplier", 1020)]
-		public void D9_ClassValidation(string className, int error) {
+		public void ClassValidation(string className, int error) {
 			NamespaceElement ns;
 			Model model = NewModel(out ns, className);
 			Assert.Equal(new[] { error }, ErrorNumbers(Class(ns, className)));
@@ -195,7 +195,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D9_ClassRenamedToATypeNotFound_KeepsOnlyThatError() {
+		public void ClassRenamedToATypeNotFound_KeepsOnlyThatError() {
 			NamespaceElement ns;
 			NewModel(out ns, "Supplier");
 			Class(ns, "Supplier").Name = "Nowhere";
@@ -209,7 +209,7 @@ namespace ModelDesigner.Tests.Modeling {
 		[InlineData("Namespace", "Shop.Orders", true)]
 		[InlineData("Namespace", "Shop..Orders", false)]
 		[InlineData("Assembly", "Other", false)]
-		public void D8_Rename(string kind, string newName, bool valid) {
+		public void Rename(string kind, string newName, bool valid) {
 			Model model = new Model();
 			AssemblyElement assembly = model.AddNewAssembly(Path.Combine(dir, "Shop.dll"));
 			NamespaceElement ns = model.AddNewNamespace(assembly);
@@ -234,7 +234,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D8_Delete_RemovesChildrenFirst_AndUndoRestoresThem() {
+		public void Delete_RemovesChildrenFirst_AndUndoRestoresThem() {
 			NamespaceElement ns;
 			Model model = NewModel(out ns, "Customer");
 			ClassElement customer = Class(ns, "Customer");
@@ -253,7 +253,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D8_Move_ChangesTheParentAsTheModelViewDoes() {
+		public void Move_ChangesTheParentAsTheModelViewDoes() {
 			Model model = new Model();
 			AssemblyElement assembly = model.AddNewAssembly(Path.Combine(dir, "Shop.dll"));
 			model.ElementAdded += (sender, e) => Assert.True(!(e.Element is NamespaceElement) || ((NamespaceElement) e.Element).ClassDiagram != null);
@@ -277,7 +277,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D17_UndoRedo_OfAnAddAndOfAPropertyChange() {
+		public void UndoRedo_OfAnAddAndOfAPropertyChange() {
 			NamespaceElement ns;
 			Model model = NewModel(out ns);
 			ClassElement customer = model.AddNewClass(ns);
@@ -299,7 +299,7 @@ namespace ModelDesigner.Tests.Modeling {
 		}
 
 		[Fact]
-		public void D18_Language_NamesModifiers() {
+		public void Language_NamesModifiers() {
 			NamespaceElement ns;
 			Model model = NewModel(out ns, "Order");
 			Assert.Equal("Sealed", Class(ns, "Order").InheritanceModifier_);
