@@ -34,4 +34,12 @@ namespace GalraLio.Karvonite
         {
         }
     }
+
+    internal sealed class ClassInformation
+    {
+        // Fields
+        private Collection<PropertyInformation> properties = new Collection<PropertyInformation>();
+
+        public ClassInformation() { }
+    }
 }

@@ -49,4 +49,23 @@ namespace GalraLio.Karvonite
             return XmlConvert.ToString((byte) obj);
         }
     }
+
+    #region TheTypes
+    internal sealed class Int16Mapper : PredefinedTypeMapper
+    {
+        internal Int16Mapper() : base(-9, typeof(Int16)) { }
+        internal override object Parse(string value) { return XmlConvert.ToInt16(value); }
+        internal override string Serialize(object obj) { return XmlConvert.ToString((Int16)obj); }
+    }
+    internal sealed class SingleMapper : PredefinedTypeMapper
+    {
+        internal SingleMapper() : base(-14, typeof(Single)) { }
+        /// <summary>
+        /// XmlConvert is culture-invariant, so the same text round-trips on any machine locale,
+        /// including INF and NaN.
+        /// </summary>
+        internal override object Parse(string value) { return XmlConvert.ToSingle(value); }
+        internal override string Serialize(object obj) { return XmlConvert.ToString((Single)obj); }
+    }
+    #endregion
 }
