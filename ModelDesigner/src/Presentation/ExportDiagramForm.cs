@@ -116,8 +116,7 @@ namespace ModelDesigner.Presentation {
         private int Zoom {
             get {
                 string item = this.comboZoom.SelectedItem.ToString();
-                int value = int.Parse(item.Substring(0, item.Length - 1));
-                return value;
+                return int.Parse(item.Substring(0, item.Length - 1));
             }
         }
 
